@@ -1,0 +1,36 @@
+using FenvotiaPool;
+using UnityEngine;
+
+public class FXSettings : MonoBehaviour, IPooleableObject
+{
+    public FX_TYPE type;
+
+    ParticleSystem particles;
+
+    public IPooleableObject Generate()
+    {
+        //GENERATE
+        var obj = Instantiate(this.gameObject, new Vector3(999999f, 999999f, 999999f), Quaternion.identity, LevelSettings.instance.fxManager.transform);
+        obj.SetActive(false);
+        return obj.GetComponent<FXSettings>() as IPooleableObject;
+    }
+
+    public void DestroyObject()
+    {
+        Destroy(this.gameObject);
+    }
+
+    void Awake()
+    {
+        particles = GetComponent<ParticleSystem>();
+    }
+
+    public void Play()
+    {
+        // A reused instance that is still emitting is not restarted.
+        if (!particles.isPlaying)
+        {
+            particles.Play();
+        }
+    }
+}
