@@ -288,7 +288,7 @@ public class ChestPanel : MonoBehaviour
 		SoundManager.instance.PlayClip(openChestSound, false);
 		shakeTween.Kill(complete: true);
 		chest.chestAnim.Play("open_chest");
-		chest.ejectParts.EjectBroken(applyForce: false);
+		chest.ejectParts.EjectBroken(destroyFlag: false);
 		chest.auraParticles.Play();
 		smokeParticles.Play();
 		chest.lightAnimation.Play();

@@ -367,7 +367,7 @@ public class GUIManager : MonoBehaviour
     /// Only one slot menu is shown at a time. ResetPanels closes all of them before the new one
     /// opens.
     /// </summary>
-    public void ActivateBasePanel(BASE_TYPE type, BaseElement baseElement) {
+    public void ActivateBasePanel(BaseElementPanel.BASE_TYPE type, BaseElement baseElement) {
         ResetPanels();
 
         Vector3 pos;
@@ -390,7 +390,7 @@ public class GUIManager : MonoBehaviour
 
         SoundManager.instance.PlayClip(buttonSound);
 
-        if (type.Equals(BASE_TYPE.TOWER)) {
+        if (type.Equals(BaseElementPanel.BASE_TYPE.TOWER)) {
             if (!baseElement.panelUp) {
                 buildTowerDown.SetActive(true);
                 buildTowerRectTransformDown.anchoredPosition3D = new Vector3(pos.x * canvasRect.width, pos.y * canvasRect.height, 0);
@@ -404,7 +404,7 @@ public class GUIManager : MonoBehaviour
                 buildTowerPanelUp.baseElement = baseElement;
             }
         }
-        else if (type.Equals(BASE_TYPE.STRATEGIC)) {
+        else if (type.Equals(BaseElementPanel.BASE_TYPE.STRATEGIC)) {
             if (!baseElement.panelUp) {
                 buildStrategicDown.SetActive(true);
                 buildStrategicRectTransformDown.anchoredPosition3D = new Vector3(pos.x * canvasRect.width, pos.y * canvasRect.height, 0);

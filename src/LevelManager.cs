@@ -44,7 +44,9 @@ public class LevelManager : MonoBehaviour {
 		UNCOMPLETED,
 		EASY,
 		MEDIUM,
-		HARD
+		HARD,
+		TRILOGY_EASY, TRILOGY_MEDIUM, TRILOGY_HARD,
+		EASY_MEDIUM = EASY, COMPLETED = MEDIUM
 	}
 
 	public static LevelManager instance;

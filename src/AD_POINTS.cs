@@ -1,0 +1,1 @@
+public enum AD_POINTS { LOAD }

@@ -1,0 +1,1 @@
+public enum PHASE { CONSTRUCTION, ACTION }
