@@ -288,6 +288,7 @@ public class GameManager : MonoBehaviour {
 	}
 
     void Start() {
+        if (canLoadData) gameData.ApplyData(); // card levels back to the items, once every manager is awake
         Utils.Log("NOTIFICATION-MISS-1");
         // Any reminder from the previous run is cancelled first, so only one is pending. Each
         // launch pushes it 72 hours (three days) into the future.

@@ -42,7 +42,7 @@ namespace UnityEngine
             Input.touchList = pendingTouches.ToArray();
             pendingTouches.Clear();
             FixedStep?.Invoke(Time.deltaTime);
-            foreach (MonoBehaviour mb in Live()) if (!mb.started && mb.awoken) { mb.started = true; Engine.Call(mb, "Start"); }
+            foreach (MonoBehaviour mb in Live()) if (!mb.started && mb.awoken && !mb.go.doomed) { mb.started = true; Engine.Call(mb, "Start"); }
             foreach (MonoBehaviour mb in Live()) if (mb.started) Engine.Call(mb, "Update");
             Engine.RunCoroutines(false);
             Engine.RunInvokes();
@@ -75,7 +75,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears the engine's state (between tests).</summary>
         public static void Reset()
         {
-            foreach (GameObject g in Objects.ToArray()) g.destroyed = true;
+            foreach (GameObject g in Objects.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             Objects.Clear();
             Engine.Clear();
             pendingTouches.Clear();
@@ -183,7 +183,11 @@ namespace UnityEngine
                     }
         }
 
-        internal static void Destroy(Object obj, float t) { toDestroy.Add((obj, Time.time + t)); }
+        internal static void Destroy(Object obj, float t)
+        {
+            if (t <= 0 && obj is GameObject g) g.doomed = true;
+            toDestroy.Add((obj, Time.time + t));
+        }
 
         internal static void EndOfFrame()
         {

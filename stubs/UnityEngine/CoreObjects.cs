@@ -59,7 +59,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal List<Component> components = new List<Component>();
         [NonSerialized] internal bool activeSelfValue = true;
-        [NonSerialized] internal bool keepOnLoad;
+        [NonSerialized] internal bool keepOnLoad, doomed;
         public string tag = "Untagged";
         public int layer;
 
