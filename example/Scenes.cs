@@ -140,6 +140,7 @@ public static class Scenes
         if (t == typeof(GameObject)) { GameObject g = Obj(name, under); g.AddComponent<Image>(); return g; }
         if (t == typeof(Button)) return Btn(name, under);
         if (t == typeof(Transform) || t == typeof(RectTransform)) return Obj(name, under).transform;
+        if (t == typeof(Collider)) t = typeof(BoxCollider);
         GameObject o = Obj(name, under);
         if (t.Name.StartsWith("Localized")) o.AddComponent<Text>();
         if (t == typeof(LocalizedTextMesh)) o.AddComponent<TextMesh>();
@@ -170,7 +171,7 @@ public static class Scenes
         ItemInfo info = Add<ItemInfo>(g);
         info.previewElementType = type; info.objectName = type + "_NAME"; info.description = type + "_DESCRIPTION";
         info.objectPassive = type + "_PASSIVE"; info.objectAbility = type + "_ABILITY";
-        if (upgrade != null)
+        if (upgrade != null && cards >= 0)
         {
             GachaItem card = (GachaItem)Add(g, upgrade);
             card.level = GachaManager.LEVELS.LVL1;
@@ -184,7 +185,7 @@ public static class Scenes
     {
         string n = type.ToString();
         Type script = n.EndsWith("RADIOUS") ? typeof(ArrowRadius) : n.EndsWith("MULTIPLE") ? typeof(ArrowMultiple) : typeof(Arrow);
-        Arrow a = (Arrow)ArrowBody(Element(type, typeof(ArrowUpgrade), cards), script);
+        Arrow a = ArrowBody(Element(type, typeof(ArrowUpgrade), cards, script), script);
         a.arrowType = script == typeof(ArrowRadius) ? Arrow.ARROW_TYPES.RADIUS : script == typeof(ArrowMultiple) ? Arrow.ARROW_TYPES.MULTIPLE : Arrow.ARROW_TYPES.ELEMENTAL;
         if (a is ArrowMultiple m)
         {
@@ -201,7 +202,7 @@ public static class Scenes
         Make<TrailRenderer>("TrailRenderer", g.transform);
         Obj("ImpactPos", g.transform);
         Make<MeshRenderer>("Model", g.transform).material = new Material();
-        Arrow a = (Arrow)g.AddComponent(script);
+        Arrow a = (Arrow)(g.GetComponent(script) ?? g.AddComponent(script));
         a.body = Add<Rigidbody>(g);
         a.body.isKinematic = true; a.body.useGravity = false;
         Fill(a);
@@ -223,7 +224,7 @@ public static class Scenes
     public static Bracer BracerPrefab(ELEMENT_TYPE type, int cards, Type skill)
     {
         GameObject g = Element(type, typeof(BracerUpgrade), cards);
-        Bracer b = g.AddComponent<Bracer>();
+        Bracer b = Add<Bracer>(g);
         b.type = type; b.reloadTimeSkill = 20f; b.power = 10;
         Skill s = (Skill)Add(g, skill);
         s.bracer = b;
@@ -352,6 +353,7 @@ public static class Scenes
         Type script = typeof(EnemyController).Assembly.GetType(Camel(n) + "Controller") ?? typeof(EnemyController).Assembly.GetType(Camel(n.Split('_')[0]) + "Controller") ?? typeof(MedievalController);
         GameObject g = Element(type, null, 0, typeof(Rigidbody), typeof(CapsuleCollider));
         g.tag = "Enemy"; g.layer = LayerMask.NameToLayer("HitNormal");
+        g.transform.position = new Vector3(0, 0, 500);
         Rigidbody body = g.GetComponent<Rigidbody>(); body.isKinematic = true; body.useGravity = false;
         Anim(Obj("Model", g.transform));
         GameObject head = Obj("Head", g.transform);
@@ -365,6 +367,18 @@ public static class Scenes
         e.type = type; e.headShot = head; e.healthBar = Add<HealthBar>(bar);
         e.healthLevel = Enumerable.Range(1, 20).Select(i => 30 * i).ToArray();
         e.speedMoving = 2f;
+        if (e is MedievalController knight)
+        {
+            GameObject shield = Obj("Shield", g.transform);
+            Make<MeshRenderer>("Part", shield.transform);
+            knight.shieldEjectScript = Add<EjectParts>(shield);
+            knight.shieldCollider.gameObject.layer = LayerMask.NameToLayer("HitShield");
+            knight.shieldCollider.transform.localPosition = new Vector3(0, 1, -0.6f);
+            GameObject visor = Obj("Visor", head.transform);
+            Add<Rigidbody>(visor).useGravity = false;
+            knight.visorScript = Add<VisorEject>(visor);
+            knight.shieldHealth = knight.visorHealth = 10;
+        }
         return e;
     }
 
@@ -550,7 +564,8 @@ public static class Scenes
         TutorialManager tutorial = Root<TutorialManager>("TutorialManager");
         tutorial.tutorial = Fill(new TutorialManager.TutorialInfo
         {
-            stageInfo = StagePrefab("TutorialStage", Wave(20, 0, ELEMENT_TYPE.ENEMY_MEDIEVAL), Wave(30, 0, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL), Wave(30, 0, ELEMENT_TYPE.ENEMY_ESCUDERO)),
+            stageInfo = StagePrefab("TutorialStage", true, Wave(20, 2, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL),
+                Wave(30, 3, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_ESCUDERO), Wave(30, 3, ELEMENT_TYPE.ENEMY_ESCUDERO, ELEMENT_TYPE.ENEMY_MEDIEVAL)),
             scenario = Obj("Scenario", Prefabs), baseElements = BaseElementsPrefab(), characterPosition = CharacterPositionPrefab().GetComponent<CharacterPosition>(), coinsReward = 100,
             itemsReward = new[] { new LevelManager.ItemReward { item = ELEMENT_TYPE.ARROW_FIRE, amount = 3 }, new LevelManager.ItemReward { item = ELEMENT_TYPE.TOWER_FIRE1, amount = 2 } },
             enemies = new List<TutorialManager.EnemyInfo> { new TutorialManager.EnemyInfo { enemy = ELEMENT_TYPE.ENEMY_MEDIEVAL } },
@@ -586,26 +601,30 @@ public static class Scenes
 
     // ---------------------------------------------------------------- level prefabs (what LevelSettings instantiates)
 
-    /// <summary>A wave: its ectoplasm, then its enemies launched every `gap` seconds on path 0.</summary>
+    /// <summary>A wave: its ectoplasm, then its enemies launched on path 0 one second after the start and every `gap` seconds.</summary>
     public static StageInfo.Wave Wave(int ectoplasm, float gap, params ELEMENT_TYPE[] enemies)
     {
-        return new StageInfo.Wave { ectoplasm = ectoplasm, enemyList = enemies.Select((e, i) => new StageInfo.EnemyInfo { enemy = e, time = i * gap }).ToList() };
+        return new StageInfo.Wave { ectoplasm = ectoplasm, enemyList = enemies.Select((e, i) => new StageInfo.EnemyInfo { enemy = e, time = 1 + i * gap }).ToList() };
     }
 
     /// <summary>
     /// A stage: StageInfo with the waves and one path of waypoints from z=60 to z=4 in front of the archer (who stands
     /// at the origin looking along +z); the last waypoint finishes the enemy (it reaches the archer).
     /// </summary>
-    public static GameObject StagePrefab(string name, params StageInfo.Wave[] waves)
+    public static GameObject StagePrefab(string name, params StageInfo.Wave[] waves) { return StagePrefab(name, false, waves); }
+
+    /// <summary>tutorial: the waypoint at z=20 freezes the tutorial's enemy (TUTORIAL_FROZEN) for the aimed shots.</summary>
+    public static GameObject StagePrefab(string name, bool tutorial, params StageInfo.Wave[] waves)
     {
         GameObject g = Obj(name, Prefabs);
         PathLogic path = Make<PathLogic>("Path", g.transform);
         path.wayPointsInit = new[] { 60f, 40f, 20f, 4f }.Select((z, i) =>
         {
             GameObject wp = Obj("WayPoint" + i, path.transform);
+            wp.tag = "WayPoint";
             wp.transform.localPosition = new Vector3(0, 0, z);
             Add<SphereCollider>(wp).isTrigger = true;
-            Add<WayPointLogic>(wp).exitState = z < 5 ? ENEMY_STATE.FINISH : ENEMY_STATE.MOVING;
+            Add<WayPointLogic>(wp).exitState = z < 5 ? ENEMY_STATE.FINISH : tutorial && z == 20f ? ENEMY_STATE.TUTORIAL_FROZEN : ENEMY_STATE.MOVING;
             return wp.transform;
         }).ToArray();
         StageInfo stage = Add<StageInfo>(g);

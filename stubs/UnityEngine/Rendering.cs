@@ -60,16 +60,20 @@ namespace UnityEngine
 
     public enum ParticleSystemStopBehavior { StopEmitting }
 
-    /// <summary>A data holder: isPlaying follows Play and Stop.</summary>
+    /// <summary>A data holder: isPlaying follows Play and Stop, and ends after duration unless loop is set.</summary>
     public class ParticleSystem : Component
     {
         public struct EmissionModule { }
 
         [NonSerialized] bool playing;
+        [NonSerialized] float startedAt;
         public float time;
-        public bool isPlaying { get { return playing; } }
+        /// <summary>A system that does not loop stops playing once its duration has passed (scaled time).</summary>
+        public float duration = 1f;
+        public bool loop;
+        public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
         public EmissionModule emission { get { return new EmissionModule(); } }
-        public void Play() { playing = true; }
+        public void Play() { playing = true; startedAt = Time.time; }
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { playing = false; }
         public void Clear() { }
     }
