@@ -36,20 +36,24 @@ public static class Scenes
     }
 
     /// <summary>Adds the components in order and fills every inspector reference still empty (see Fill).</summary>
-    public static T Add<T>(GameObject g) where T : Component { return (T)Add(g, typeof(T)); }
-    public static Component Add(GameObject g, Type t) { return Fill(g.GetComponent(t) ?? g.AddComponent(t)); }
+    public static T Add<T>(GameObject g, int count = 6) where T : Component { return (T)Add(g, typeof(T), count); }
+    public static Component Add(GameObject g, Type t, int count = 6) { return Fill(g.GetComponent(t) ?? g.AddComponent(t), null, count); }
 
-    public static T Make<T>(string name, Transform parent, bool active = true) where T : Component { return Add<T>(Obj(name, parent, active)); }
+    public static T Make<T>(string name, Transform parent, bool active = true, int count = 6) where T : Component { return Add<T>(Obj(name, parent, active), count); }
 
     public static Text Label(string name, Transform parent, string text = "") { Text t = Make<Text>(name, parent); t.text = text; return t; }
 
-    /// <summary>A button with the child labels the panels look up by name.</summary>
+    /// <summary>A button with the children the panels look up by name (labels, level frame, card progress, lock, marks).</summary>
     public static Button Btn(string name, Transform parent)
     {
         GameObject g = Obj(name, parent);
         g.AddComponent<Image>();
-        foreach (string n in new[] { "Text", "Amount", "Prize", "Reward" }) Label(n, g.transform);
+        foreach (string n in new[] { "Text", "Amount", "Prize", "Reward", "Level" }) Label(n, g.transform);
         Label("Text", Obj("LevelFrame", g.transform).transform);
+        Transform progress = Obj("Progress", g.transform).transform;
+        Make<Image>("Fill", progress); Make<Image>("UpdateIcon", progress);
+        Label("GachaInfo", progress).gameObject.AddComponent<LocalizedAsset>();
+        foreach (string n in new[] { "Weak", "Locked", "NormalPos", "DownPos" }) Make<Image>(n, g.transform);
         return g.AddComponent<Button>();
     }
 
@@ -89,7 +93,7 @@ public static class Scenes
     /// six of each) set to a blank placeholder under the owner. References to the game's own scripts are left to
     /// the builders, as are fields hidden from the inspector.
     /// </summary>
-    public static T Fill<T>(T owner, Transform under = null, int depth = 0)
+    public static T Fill<T>(T owner, Transform under = null, int count = 6, int depth = 0)
     {
         if (owner == null || depth > 4) return owner;
         under = under ?? (owner as Component)?.transform;
@@ -106,17 +110,17 @@ public static class Scenes
                 IList list = (IList)v;
                 if (list == null || list.Count == 0)
                 {
-                    object[] items = hidden || !Placeable(et) || Serializable(et) ? new object[0] : Enumerable.Range(0, 6).Select(i => Placeholder(et, f.Name + i, under, depth)).ToArray();
+                    object[] items = hidden || !Placeable(et) ? new object[0] : Enumerable.Range(0, count).Select(i => Placeholder(et, f.Name + i, under)).ToArray();
                     if (ft.IsArray) { Array a = Array.CreateInstance(et, items.Length); items.CopyTo(a, 0); list = a; }
                     else { list = (IList)Activator.CreateInstance(ft); foreach (object o in items) list.Add(o); }
                     f.SetValue(owner, list);
                 }
-                else if (!et.IsValueType && !typeof(Object).IsAssignableFrom(et)) foreach (object o in list) Fill(o, under, depth + 1);
+                else if (!et.IsValueType && !typeof(Object).IsAssignableFrom(et)) foreach (object o in list) Fill(o, under, count, depth + 1);
                 continue;
             }
-            if (Serializable(ft)) { if (v == null) f.SetValue(owner, v = Activator.CreateInstance(ft)); Fill(v, under, depth + 1); continue; }
+            if (Serializable(ft)) { if (v == null) f.SetValue(owner, v = Activator.CreateInstance(ft)); Fill(v, under, count, depth + 1); continue; }
             if (hidden || !(v == null || v is Object o2 && o2 == null) || !Placeable(ft)) continue;
-            f.SetValue(owner, Placeholder(ft, f.Name, under, depth));
+            f.SetValue(owner, Placeholder(ft, f.Name, under));
         }
         return owner;
     }
@@ -125,14 +129,12 @@ public static class Scenes
 
     static bool Placeable(Type t)
     {
-        if (Serializable(t)) return true;
         if (t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(AnimationClip) || t == typeof(Material) || t == typeof(GameObject)) return true;
         return typeof(Component).IsAssignableFrom(t) && (t.Assembly != typeof(GameManager).Assembly || t.Name.StartsWith("Localized"));
     }
 
-    static object Placeholder(Type t, string name, Transform under, int depth)
+    static object Placeholder(Type t, string name, Transform under)
     {
-        if (Serializable(t)) return Fill(Activator.CreateInstance(t), under, depth + 1);
         if (t == typeof(Sprite)) return Art(name);
         if (t == typeof(AudioClip)) return new AudioClip { name = name, length = 0.5f };
         if (t == typeof(AnimationClip)) return Clip(name);
@@ -149,9 +151,11 @@ public static class Scenes
 
     // ---------------------------------------------------------------- the element prefabs (ElementsStore)
 
-    public static readonly ELEMENT_TYPE[] ArrowTypes = { ELEMENT_TYPE.ARROW_DEFAULT, ELEMENT_TYPE.ARROW_ELECTRIC, ELEMENT_TYPE.ARROW_FIRE, ELEMENT_TYPE.ARROW_ICE_RADIOUS, ELEMENT_TYPE.ARROW_POISON_MULTIPLE };
+    public static readonly ELEMENT_TYPE[] ArrowTypes = { ELEMENT_TYPE.ARROW_DEFAULT, ELEMENT_TYPE.ARROW_FIRE, ELEMENT_TYPE.ARROW_ELECTRIC, ELEMENT_TYPE.ARROW_ICE_RADIOUS, ELEMENT_TYPE.ARROW_POISON_MULTIPLE };
     public static readonly ELEMENT_TYPE[] BowTypes = { ELEMENT_TYPE.BOW_BONE, ELEMENT_TYPE.BOW_HUNTER, ELEMENT_TYPE.BOW_DARK_IRON };
-    public static readonly ELEMENT_TYPE[] BracerTypes = { ELEMENT_TYPE.BRACER_SOFT_LEATHER, ELEMENT_TYPE.BRACER_GOBLIN, ELEMENT_TYPE.BRACER_ELVEN };
+    public static readonly ELEMENT_TYPE[] BracerTypes = { ELEMENT_TYPE.BRACER_SOFT_LEATHER, ELEMENT_TYPE.BRACER_GOBLIN, ELEMENT_TYPE.BRACER_ELVEN, ELEMENT_TYPE.BRACER_MITHRIL };
+    /// <summary>The skill of each of BracerTypes (the soft leather bracer has none; Bracer.UpdatePower names the others).</summary>
+    public static readonly Type[] BracerSkills = { null, typeof(SkillImproveTowerDamage), typeof(SkillImproveArrowDamage), typeof(SkillRainMeteors) };
     public static readonly ELEMENT_TYPE[] TowerTypes = { ELEMENT_TYPE.TOWER_ELECTRIC1, ELEMENT_TYPE.TOWER_EXPLOSIVE1, ELEMENT_TYPE.TOWER_FIRE1, ELEMENT_TYPE.TOWER_ICE1, ELEMENT_TYPE.TOWER_POISON1, ELEMENT_TYPE.TOWER_STUN1 };
     public static readonly ELEMENT_TYPE[] StrategicTypes = { ELEMENT_TYPE.STRATEGIC_BARRICADE, ELEMENT_TYPE.STRATEGIC_EXPLOSIVE, ELEMENT_TYPE.STRATEGIC_MUSHROOM };
     public static readonly ELEMENT_TYPE[] EnemyTypes = Enum.GetValues(typeof(ELEMENT_TYPE)).Cast<ELEMENT_TYPE>().Where(t => t.ToString().StartsWith("ENEMY_")).ToArray();
@@ -226,10 +230,20 @@ public static class Scenes
         GameObject g = Element(type, typeof(BracerUpgrade), cards);
         Bracer b = Add<Bracer>(g);
         b.type = type; b.reloadTimeSkill = 20f; b.power = 10;
+        if (skill == null) return b;
         Skill s = (Skill)Add(g, skill);
         s.bracer = b;
-        if (s is SkillRainMeteors rain) rain.meteorPrefab = Obj("Meteor", Prefabs);
-        if (s is SkillWave wave) wave.poisonWaveEffect = Obj("PoisonWave", Prefabs);
+        if (s is SkillRainMeteors rain) { rain.meteorPrefab = Bullet("Meteor", typeof(MeteorHitBehavior)); Add<Rigidbody>(rain.meteorPrefab); }
+        if (s is SkillWave wave)
+        {
+            wave.poisonWaveEffect = Add<PoisonWave>(Obj("PoisonWave", Prefabs)).gameObject;
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject mini = Obj("MiniWave" + i, wave.poisonWaveEffect.transform);
+                mini.AddComponent<ParticleSystem>(); Add<SphereCollider>(mini).isTrigger = true; Add<Rigidbody>(mini).isKinematic = true;
+                Add<PoisonMiniWave>(mini);
+            }
+        }
         return b;
     }
 
@@ -265,7 +279,7 @@ public static class Scenes
         Detector(g, "TowerDetector");
         Towers t = Add<Towers>(g);
         t.type = type; t.prize = 20 + 10 * (int)(type - Enum.Parse<ELEMENT_TYPE>(kind + "1"));
-        Animation model = Model(g, "Attack_Tower_Fire", "Right_Tower_Fire", "Left_Tower_Fire", "Idle_Tower", "Attack_Tower", "TowerStunAttack");
+        Animation model = Model(g, "Attack_Tower_Fire", "Right_Tower_Fire", "Left_Tower_Fire", "Ataque_Canon_Bomber", "TowerStunAttack");
         TowerAttack attack;
         switch (kind)
         {
@@ -325,6 +339,8 @@ public static class Scenes
         {
             Make<ParticleSystem>("Polvo", g.transform);
             Make<EjectParts>("TrozosBarricada", g.transform);
+            Transform models = Obj("Model", g.transform).transform;
+            for (int i = 0; i < 3; i++) Make<MeshRenderer>("Damage" + i, models);
             Add<BarricadeLogic>(g).resistance = 30;
         }
         else if (type == ELEMENT_TYPE.STRATEGIC_EXPLOSIVE)
@@ -346,12 +362,35 @@ public static class Scenes
         return s;
     }
 
+    static VisorEject Visor(GameObject head)
+    {
+        GameObject visor = Obj("Visor", head.transform);
+        Add<Rigidbody>(visor).useGravity = false;
+        return Add<VisorEject>(visor);
+    }
+
+    /// <summary>What a thrower throws: ThrowableObject (tag "ThrowableObject", touched to knock it away) with its indicator and model.</summary>
+    static GameObject Throwable(Transform enemy)
+    {
+        GameObject t = Obj("Throwable", enemy);
+        t.tag = "ThrowableObject";
+        Add<SphereCollider>(t).isTrigger = true; Add<Rigidbody>(t).isKinematic = true;
+        ThrowableObject o = t.AddComponent<ThrowableObject>();
+        o.indicator = Make<MeshFilter>("Indicator", t.transform).gameObject;
+        Add<IndicatorAnimation>(o.indicator);
+        o.model = Make<MoveThrowable>("Model", t.transform).gameObject;
+        o.speedMove = 10;
+        Fill(o);
+        return t;
+    }
+
     /// <summary>An enemy of that type with its controller (EscuderoController for ENEMY_ESCUDERO...; ENEMY_ASESINO has none: MedievalController).</summary>
     public static EnemyController EnemyPrefab(ELEMENT_TYPE type)
     {
         string n = type.ToString().Substring(6);
         Type script = typeof(EnemyController).Assembly.GetType(Camel(n) + "Controller") ?? typeof(EnemyController).Assembly.GetType(Camel(n.Split('_')[0]) + "Controller") ?? typeof(MedievalController);
         GameObject g = Element(type, null, 0, typeof(Rigidbody), typeof(CapsuleCollider));
+        g.GetComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
         g.tag = "Enemy"; g.layer = LayerMask.NameToLayer("HitNormal");
         g.transform.position = new Vector3(0, 0, 500);
         Rigidbody body = g.GetComponent<Rigidbody>(); body.isKinematic = true; body.useGravity = false;
@@ -374,11 +413,13 @@ public static class Scenes
             knight.shieldEjectScript = Add<EjectParts>(shield);
             knight.shieldCollider.gameObject.layer = LayerMask.NameToLayer("HitShield");
             knight.shieldCollider.transform.localPosition = new Vector3(0, 1, -0.6f);
-            GameObject visor = Obj("Visor", head.transform);
-            Add<Rigidbody>(visor).useGravity = false;
-            knight.visorScript = Add<VisorEject>(visor);
+            knight.visorScript = Visor(head);
             knight.shieldHealth = knight.visorHealth = 10;
         }
+        if (e is GladiadorPesadoController heavy) { heavy.visorScript = Visor(head); heavy.visorHealth = 10; }
+        if (e is HerejeController heretic) heretic.explosionDamageLevel = Enumerable.Range(1, 20).Select(i => 10 * i).ToArray();
+        if (e is GaloController galo) { galo.throwable = Throwable(g.transform); galo.staticThrowable = Obj("StaticThrowable", g.transform); }
+        if (e is GladiadorMedianoController gladiator) { gladiator.throwable = Throwable(g.transform); gladiator.staticThrowable = Obj("StaticThrowable", g.transform); }
         return e;
     }
 
@@ -400,7 +441,7 @@ public static class Scenes
         return new GachaManager.RewardTable
         {
             amount = new[] { cards, cards / 2, cards / 4 }, goldMin = gold, goldMax = gold * 2, gemsMin = gems, gemsMax = gems * 2,
-            slots = Enumerable.Range(0, 3).Select(i => new GachaManager.SlotsRange { min = 1, max = 2 }).ToArray(),
+            slots = new[] { new GachaManager.SlotsRange { min = 1, max = 2 }, new GachaManager.SlotsRange { min = 1, max = 2 }, new GachaManager.SlotsRange { min = 1, max = 1 } },
             extraTowerAmount = 2, extraBowAmount = 1, extraBracerAmount = 1, extraTowerPerc = 0.4f, extraBowPerc = 0.3f, extraBracerPerc = 0.3f
         };
     }
@@ -421,12 +462,16 @@ public static class Scenes
         Wake(Root<GameManager>("GameManager"));
         Wake(Root<AdsManager>("AdsManager"));
 
-        // Elements: index 0 of arrows, bows and bracers is the default one, without cards; enemies have no cards.
+        // Elements: index 0 of arrows, bows and bracers is the default one, without cards; enemies have no cards. The
+        // player starts with the default items, the electric, ice and poison arrows, the hunter bow and goblin bracer
+        // (index 1, the ones the equipment tutorial picks), the electric tower and the barricade; the tutorial chest
+        // brings the fire arrow (store index 1, the one the menu tutorial upgrades). Chests draw from what is not
+        // locked, past the default: at least one bow and one bracer must be open, or the draw never ends.
         ElementsStore store = Root<ElementsStore>("ElementsStore");
-        store.arrows = Store(ArrowTypes.Select((t, i) => ArrowPrefab(t, i == 0 ? -1 : i == 1 ? 1 : 0)), 2);
-        store.bows = Store(BowTypes.Select((t, i) => BowPrefab(t, i == 0 ? -1 : 0)), 1);
-        store.bracers = Store(BracerTypes.Select((t, i) => BracerPrefab(t, i == 0 ? -1 : 0,
-            new[] { typeof(SkillImproveArrowDamage), typeof(SkillRainMeteors), typeof(SkillImproveTowerDamage) }[i])), 1);
+        Func<int, ELEMENT_STATE> owned = i => i == 1 ? ELEMENT_STATE.LOCKED : ELEMENT_STATE.UNLOCKED;
+        store.arrows = ArrowTypes.Select((t, i) => new StoreElement { element = ArrowPrefab(t, i == 0 ? -1 : i == 1 ? 0 : 1).gameObject, state = owned(i) }).ToArray();
+        store.bows = Store(BowTypes.Select((t, i) => BowPrefab(t, i == 0 ? -1 : i == 1 ? 1 : 0)), 2);
+        store.bracers = Store(BracerTypes.Select((t, i) => BracerPrefab(t, i == 0 ? -1 : i == 1 ? 1 : 0, BracerSkills[i])), 2);
         store.towers = Store(TowerTypes.Select((t, i) => TowerPrefab(t, i == 0 ? 1 : 0)), 1);
         store.strategics = Store(StrategicTypes.Select((t, i) => StrategicPrefab(t, i == 0 ? 1 : 0)), 1);
         store.enemies = Store(EnemyTypes.Select(EnemyPrefab), EnemyTypes.Length);
@@ -438,13 +483,13 @@ public static class Scenes
         user.bows = store.bows.Select(e => e.element.GetComponent<Bow>()).ToList();
         user.bracers = store.bracers.Select(e => e.element.GetComponent<Bracer>()).ToList();
         Func<int, int, UserManager.ArrowAmount> arrow = (i, n) => new UserManager.ArrowAmount { arrow = store.arrows[i].element.GetComponent<Arrow>(), amount = n };
-        user.arrows = new List<UserManager.ArrowAmount> { arrow(0, 0), arrow(1, 5) };
-        user.selectedArrows = new List<UserManager.ArrowAmount> { arrow(0, 0), arrow(1, 5) };
+        user.arrows = new List<UserManager.ArrowAmount> { arrow(0, 0), arrow(2, 5), arrow(3, 5), arrow(4, 5) };
+        user.selectedArrows = new List<UserManager.ArrowAmount> { arrow(0, 0), arrow(2, 5) };
         user.starLevels = new[] { 3, 8, 15, 25, 40 };
         user.playerLevels = Enumerable.Range(0, 5).Select(l => new UserManager.PlayerLevelInfo
         {
             energy = 12 + 2 * l,
-            items = new List<UserManager.PlayerLevelItem> { new UserManager.PlayerLevelItem { type = new[] { ELEMENT_TYPE.ARROW_FIRE, ELEMENT_TYPE.BOW_HUNTER, ELEMENT_TYPE.TOWER_EXPLOSIVE1, ELEMENT_TYPE.STRATEGIC_EXPLOSIVE, ELEMENT_TYPE.BRACER_GOBLIN }[l], stars = 2 + l } }
+            items = new List<UserManager.PlayerLevelItem> { new UserManager.PlayerLevelItem { type = new[] { ELEMENT_TYPE.TOWER_EXPLOSIVE1, ELEMENT_TYPE.STRATEGIC_EXPLOSIVE, ELEMENT_TYPE.BOW_DARK_IRON, ELEMENT_TYPE.BRACER_ELVEN, ELEMENT_TYPE.TOWER_ICE1 }[l], stars = 2 + l } }
         }).ToArray();
         Wake(user);
         Wake(store);
@@ -472,7 +517,9 @@ public static class Scenes
         BuildLevelManager();
 
         QuestManager quests = Root<QuestManager>("QuestManager");
-        quests.allQuests = Add<AllQuestsQuest>(Obj("AllQuests", quests.transform));
+        // The quests chest wakes first: its Awake clears the list that QuestManager's Awake fills from the save.
+        quests.allQuests = Wake(Root<AllQuestsQuest>("AllQuests"));
+        quests.allQuests.transform.SetParent(quests.transform, false);
         quests.quests = new[] { typeof(ArrowsQuest), typeof(BowsQuest), typeof(TowersQuest), typeof(BracersQuest) }.Select((t, i) =>
         {
             Quest q = (Quest)Add(Obj(t.Name, Prefabs), t);
@@ -486,7 +533,10 @@ public static class Scenes
         BuildTutorialManager();
     }
 
-    static T Panel<T>(Transform parent, bool active = false) where T : Component { return Make<T>(typeof(T).Name, parent, active); }
+    /// <summary>A listener as the inspector sets one on a button.</summary>
+    public static Button On(Button b, UnityEngine.Events.UnityAction call) { b.onClick.AddListener(call); return b; }
+
+    static T Panel<T>(Transform parent, bool active = false, int count = 6) where T : Component { return Make<T>(typeof(T).Name, parent, active, count); }
 
     /// <summary>The persistent menu canvas: GUIManagerMenu, its camera, the main panel (map, top bar, skull chest) and every panel.</summary>
     static void BuildMenu()
@@ -497,13 +547,14 @@ public static class Scenes
         menu.menuCamera.tag = "MainCamera";
         menu.mainPanel = Make<Canvas>("MainPanel", m).gameObject;
         menu.playerInfoPanelScript = Panel<PlayerInfoPanel>(menu.mainPanel.transform, true);
-        menu.inventoryPanelScript = Panel<InventoryPanel>(m);
+        menu.inventoryPanelScript = Panel<InventoryPanel>(m, false, 10);
         EquipmentPanel equipment = menu.equipmentPanelScript = Panel<EquipmentPanel>(m);
         Anim(equipment.anim.gameObject, "ShowBow", "Idle");
         for (int i = 0; i < equipment.quiverButtons.Count; i++) Add<QuiverButton>(equipment.quiverButtons[i].gameObject).index = i;
-        foreach (ELEMENT_TYPE t in BowTypes) Make<PreviewElement>(t.ToString(), equipment.bowParent, false).type = t;
-        foreach (ELEMENT_TYPE t in BracerTypes) Make<PreviewElement>(t.ToString(), equipment.bracerParent, false).type = t;
-        menu.questPanelScript = Panel<QuestPanel>(m);
+        Func<ELEMENT_TYPE, Transform, PreviewElement> preview = (t, under) => { PreviewElement p = Make<PreviewElement>(t.ToString(), under, false); p.type = t; return p; };
+        equipment.bowPreviews = BowTypes.Select(t => preview(t, equipment.bowParent)).ToList();
+        equipment.bracerPreviews = BracerTypes.Select(t => preview(t, equipment.bracerParent)).ToList();
+        menu.questPanelScript = Panel<QuestPanel>(m, false, 4);
         menu.levelSelectedPanelScript = Panel<LevelSelectedPanel>(m);
         menu.levelSelectedPanel = menu.levelSelectedPanelScript.gameObject;
         menu.levelUnlockPanelScript = Panel<LevelUnlockPanel>(m);
@@ -524,6 +575,36 @@ public static class Scenes
         menu.loadingScreen = Panel<LoadingScreen>(m);
         menu.fadeBlack = Make<Image>("FadeBlack", m).gameObject.AddComponent<FadeBlack>();
         menu.fadeBlack.GetComponent<Image>().enabled = false;
+        Fill(menu);
+        menu.rateUsPanel.SetActive(false);
+
+        // What the scene's inspector wires: the main panel's buttons and the panels' own buttons.
+        Transform main = menu.mainPanel.transform;
+        On(Btn("InventoryButton", main), menu.OpenInventoryPanel);
+        On(Btn("QuestsButton", main), menu.OpenQuestsPanel);
+        On(Btn("SettingsButton", main), menu.OpenSettingsPanel);
+        On(Btn("LevelUnlockButton", main), menu.OpenLevelUnlockPanel);
+        On(Btn("ShopButton", main), () => menu.OpenShopPanel(ShopPanel.ZONE.GEMS));
+        On(Btn("CloseButton", menu.rateUsPanel.transform), menu.CloseRateUs);
+        InventoryPanel inventory = menu.inventoryPanelScript;
+        Button[] tabs = { inventory.arrowsButton, inventory.towersButton, inventory.bowsButton, inventory.bracersButton };
+        for (int i = 0; i < tabs.Length; i++) { int tab = i; On(tabs[i], () => inventory.ChangeTabAction(tab)); }
+        On(Btn("CloseButton", inventory.selectedArrowPanel.transform), () => inventory.CloseSelectedArrow());
+        On(Btn("CloseButton", inventory.selectedTowerPanel.transform), () => inventory.CloseSelectedTower());
+        On(Btn("CloseButton", inventory.selectedBowPanel.transform), () => inventory.CloseSelectedBow());
+        On(Btn("CloseButton", inventory.selectedBracerPanel.transform), () => inventory.CloseSelectedBracer());
+        tabs = new[] { equipment.arrowsButton, equipment.bowsButton, equipment.bracersButton };
+        for (int i = 0; i < tabs.Length; i++) { int tab = i; On(tabs[i], () => equipment.ChangeTabAction(tab)); }
+        foreach (Button b in equipment.quiverButtons) On(b, b.GetComponent<QuiverButton>().OnClickButton);
+        SettingsPanel settings = menu.settingsPanel.GetComponent<SettingsPanel>();
+        On(settings.musicOnButton, () => settings.SetMusic(true));
+        On(settings.musicOffButton, () => settings.SetMusic(false));
+        On(settings.soundsOnButton, () => settings.SetSounds(true));
+        On(settings.soundsOffButton, () => settings.SetSounds(false));
+        On(settings.privacySettingsButton, settings.ShowPrivacySettings);
+        On(settings.creditsButton, settings.ShowCredits);
+        QuestPanel quests = menu.questPanelScript;
+        for (int i = 0; i < quests.claimButtons.Count; i++) { int q = i; On(quests.claimButtons[i], () => quests.ClaimReward(q)); On(quests.refreshButtons[i], () => QuestManager.instance.RefreshQuest(q)); }
         Wake(menu);
     }
 
@@ -542,7 +623,7 @@ public static class Scenes
             GameObject chest = Obj("Chest" + (i + 1), map, false);
             chest.AddComponent<Image>(); chest.AddComponent<Button>();
             levels.chests.Add(Add<MapChestButton>(chest));
-            ELEMENT_TYPE reward = ArrowTypes[2 + i % 3];
+            ELEMENT_TYPE reward = ArrowTypes[1 + i % 4];
             levels.levels.Add(Fill(new LevelManager.LevelInfo
             {
                 lvlButton = button, stageInfo = stage, scenario = scenario, baseElements = spots, characterPosition = position.GetComponent<CharacterPosition>(),
@@ -558,16 +639,17 @@ public static class Scenes
         Wake(levels);
     }
 
-    /// <summary>The tutorial: its battle (one build spot of each kind, three small waves), reward, blockers and hand.</summary>
+    /// <summary>The tutorial: its battle (two tower spots, three small waves, a freezing waypoint), chest, blockers and hand.</summary>
     static void BuildTutorialManager()
     {
         TutorialManager tutorial = Root<TutorialManager>("TutorialManager");
         tutorial.tutorial = Fill(new TutorialManager.TutorialInfo
         {
             stageInfo = StagePrefab("TutorialStage", true, Wave(20, 2, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL),
-                Wave(30, 3, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_ESCUDERO), Wave(30, 3, ELEMENT_TYPE.ENEMY_ESCUDERO, ELEMENT_TYPE.ENEMY_MEDIEVAL)),
+                Wave(30, 8, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_ESCUDERO), Wave(30, 8, ELEMENT_TYPE.ENEMY_ESCUDERO, ELEMENT_TYPE.ENEMY_MEDIEVAL)),
             scenario = Obj("Scenario", Prefabs), baseElements = BaseElementsPrefab(), characterPosition = CharacterPositionPrefab().GetComponent<CharacterPosition>(), coinsReward = 100,
-            itemsReward = new[] { new LevelManager.ItemReward { item = ELEMENT_TYPE.ARROW_FIRE, amount = 3 }, new LevelManager.ItemReward { item = ELEMENT_TYPE.TOWER_FIRE1, amount = 2 } },
+            itemsReward = new[] { new LevelManager.ItemReward { item = ELEMENT_TYPE.ARROW_FIRE, amount = 3 }, new LevelManager.ItemReward { item = ELEMENT_TYPE.BOW_HUNTER, amount = 1 },
+                new LevelManager.ItemReward { item = ELEMENT_TYPE.BRACER_GOBLIN, amount = 1 } },
             enemies = new List<TutorialManager.EnemyInfo> { new TutorialManager.EnemyInfo { enemy = ELEMENT_TYPE.ENEMY_MEDIEVAL } },
         });
         tutorial.blockers = Enumerable.Range(0, 3).Select(i => Fill(new TutorialManager.Blockers(), tutorial.transform)).ToList();
@@ -575,6 +657,9 @@ public static class Scenes
         Transform[] hand = Enumerable.Range(0, 41).Select(i => Obj("HandPos" + i, tutorial.transform).transform).ToArray();
         tutorial.handPositionsPhone = tutorial.handPositionsTablet = tutorial.handPositionsLargePhone = hand;
         tutorial.tutorialCamera.AddComponent<Camera>();
+        tutorial.hand.SetActive(false); tutorial.tutorialCamera.SetActive(false);
+        foreach (TutorialManager.Blockers b in tutorial.blockers)
+            foreach (FieldInfo f in typeof(TutorialManager.Blockers).GetFields()) ((GameObject)f.GetValue(b)).SetActive(false);
         Wake(tutorial);
     }
 
@@ -678,11 +763,13 @@ public static class Scenes
     public static GUIManagerMenu BuildMainMenuScene()
     {
         if (GameManager.instance == null) BuildPersistentManagers();
-        if (SceneManagement().name == null) Host.SetScene("1_MainMenu");
+        if (ActiveScene() == null) Host.SetScene("1_MainMenu");
         return GUIManagerMenu.instance;
     }
 
-    static UnityEngine.SceneManagement.Scene SceneManagement() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene(); }
+    static GameObject[] effects;
+
+    static string ActiveScene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
     /// <summary>
     /// "2_Level": LevelSettings (which instantiates the chosen level's or the tutorial's stage, scenario, build spots
@@ -690,10 +777,14 @@ public static class Scenes
     /// victory and game-over panels, reticle and quiver buttons), FXManager with one pooled effect per FX_TYPE,
     /// MessageManager with its message templates, and the archer (CharacterController, its animations, InputManager).
     /// Returns LevelSettings; the rest hangs from it (characterController, guiManager, stageInfo, baseElements...).
+    /// A stage given (see StagePrefab) replaces the selected level's, or the tutorial's while it is not done.
     /// </summary>
-    public static LevelSettings BuildLevelScene()
+    public static LevelSettings BuildLevelScene(GameObject stage = null)
     {
         if (GameManager.instance == null) BuildPersistentManagers();
+        if (ActiveScene() == null) Host.SetScene("2_Level");
+        if (stage != null && GameManager.instance.tutorialDone) LevelManager.instance.levels[LevelManager.instance.levelSelected].stageInfo = stage;
+        else if (stage != null) TutorialManager.instance.tutorial.stageInfo = stage;
         LevelSettings level = Root<LevelSettings>("Level");
         Transform root = level.transform;
         level.gameCamera = Make<Camera>("GameCamera", root);
@@ -722,10 +813,15 @@ public static class Scenes
         gui.characterReticle = Add<CharacterReticleController>(reticle);
         gui.characterReticle.canvasRect = (RectTransform)hud.transform;
         Fill(gui);
-        foreach (Button b in gui.items) Label("Amount", b.transform);
+        foreach (GameObject shut in new[] { gui.victory, gui.gameOver, gui.pause, gui.videoPanel, gui.backgroundChest, gui.sureStartBattlePanel, gui.buildYourTowers,
+            gui.easyStar.gameObject, gui.mediumStar.gameObject, gui.hardStar.gameObject, gui.gameOverParticles.gameObject }) shut.SetActive(false);
+        On(Btn("ResumeButton", gui.pause.transform), gui.PauseUnpauseGame);
+        On(Btn("AbandonButton", gui.pause.transform), gui.AbandonGame);
+        On(Btn("ConfirmButton", gui.sureStartBattlePanel.transform), gui.ConfirmStartBattle);
+        On(Btn("CancelButton", gui.sureStartBattlePanel.transform), gui.CancelStartBattle);
 
         FXManager fx = level.fxManager = Make<FXManager>("FXManager", root);
-        fx.effectList = Enum.GetValues(typeof(FX_TYPE)).Cast<FX_TYPE>().Select(t =>
+        if (effects == null || effects[0] == null) effects = Enum.GetValues(typeof(FX_TYPE)).Cast<FX_TYPE>().Select(t =>
         {
             GameObject e = Obj(t.ToString(), Prefabs);
             e.AddComponent<ParticleSystem>();
@@ -733,6 +829,7 @@ public static class Scenes
             if (t == FX_TYPE.SKULL_EXPLODE_SMALL) { Make<MeshRenderer>("Part", e.transform); e.AddComponent<EjectParts>(); e.AddComponent<SkullExplosion>(); } else e.AddComponent<FX>();
             return e;
         }).ToArray();
+        fx.effectList = effects;
 
         MessageManager messages = level.messageManager = root.gameObject.AddComponent<MessageManager>();
         messages.generalMessage = Make<Image>("GeneralMessage", hud.transform).gameObject.AddComponent<Message>();

@@ -89,6 +89,10 @@ public class UserManager : MonoBehaviour {
 	}
 
 	void Start() {
+		// Arrows unlocked by a card in an earlier session (the store keeps their state) are owned again.
+		foreach (StoreElement element in ElementsStore.instance.arrows) {
+			if (element.state.Equals(ELEMENT_STATE.UNLOCKED)) AddArrow(element.element.GetComponent<Arrow>());
+		}
 		RefreshStats();
 	}
 

@@ -75,6 +75,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears the engine's state (between tests).</summary>
         public static void Reset()
         {
+            foreach (GameObject g in Objects.ToArray()) if (!g.destroyed && g.transform.parentT == null) Engine.DestroyNow(g); // OnDisable/OnDestroy, as Destroy
             foreach (GameObject g in Objects.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             Objects.Clear();
             Engine.Clear();
@@ -244,8 +245,8 @@ namespace UnityEngine
             copy.name = src.name + "(Clone)";
             Transform ct = copy.transform;
             if (parent != null) { ct.parentT = parent; parent.children.Add(ct); }
-            if (world) { ct.position = pos; ct.rotation = rot; }
             foreach (var pair in map) if (pair.Key is Component oc) CopyFields(oc, (Component)pair.Value, map);
+            if (world) { ct.position = pos; ct.rotation = rot; }
             copy.activeSelfValue = false;
             copy.activeSelfValue = src.activeSelfValue;
             if (copy.activeInHierarchy) ActiveChanged(ct, true);
@@ -286,7 +287,13 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
+            foreach (FieldInfo f in Fields(from.GetType()))
+            {
+                object v = f.GetValue(from);
+                // A script's plain class that is not [Serializable] is not serialized: the clone keeps its own instance.
+                if (v != null && f.DeclaringType.Assembly != typeof(Engine).Assembly && v.GetType().IsClass && !(v is Object) && !(v is string) && !(v is IList) && !v.GetType().IsDefined(typeof(SerializableAttribute))) continue;
+                f.SetValue(to, CopyValue(v, map));
+            }
         }
 
         static object CopyValue(object v, Dictionary<Object, Object> map)

@@ -191,7 +191,7 @@ namespace UnityEngine
             pairs.Clear();
             pairs.UnionWith(now);
             foreach ((Collider a, Collider b) in exited) Send("OnTriggerExit", a, b);
-            foreach ((Collider a, Collider b) in entered) Send("OnTriggerEnter", a, b);
+            foreach ((Collider a, Collider b) in entered) if (a.Live && b.Live) Send("OnTriggerEnter", a, b); // not to one an earlier message put away
         }
 
         static void Send(string message, Collider a, Collider b)
