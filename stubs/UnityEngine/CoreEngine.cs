@@ -42,11 +42,11 @@ namespace UnityEngine
             Input.touchList = pendingTouches.ToArray();
             pendingTouches.Clear();
             FixedStep?.Invoke(Time.deltaTime);
-            foreach (MonoBehaviour mb in Live()) if (!mb.started && mb.awoken && !mb.go.doomed) { mb.started = true; Engine.Call(mb, "Start"); }
-            foreach (MonoBehaviour mb in Live()) if (mb.started) Engine.Call(mb, "Update");
+            foreach (MonoBehaviour mb in Live(m => !m.started && m.awoken && !m.go.doomed)) if (!mb.started) { mb.started = true; Engine.Call(mb, "Start"); }
+            foreach (MonoBehaviour mb in Live(m => m.started && Engine.Has(m, "Update"))) Engine.Call(mb, "Update");
             Engine.RunCoroutines(false);
             Engine.RunInvokes();
-            foreach (MonoBehaviour mb in Live()) if (mb.started) Engine.Call(mb, "LateUpdate");
+            foreach (MonoBehaviour mb in Live(m => m.started && Engine.Has(m, "LateUpdate"))) Engine.Call(mb, "LateUpdate");
             Frame?.Invoke(Time.deltaTime, dt);
             Engine.RunCoroutines(true);
             Engine.EndOfFrame();
@@ -66,10 +66,13 @@ namespace UnityEngine
             return condition();
         }
 
-        static IEnumerable<MonoBehaviour> Live()
+        static List<MonoBehaviour> Live(Func<MonoBehaviour, bool> wanted)
         {
-            return Objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray())
-                .Where(mb => mb.enabled && !mb.destroyed).ToArray();
+            Engine.Components.RemoveAll(c => c.destroyed);
+            List<MonoBehaviour> list = new List<MonoBehaviour>();
+            foreach (Component c in Engine.Components)
+                if (c is MonoBehaviour mb && mb.enabled && wanted(mb) && mb.go.activeInHierarchy) list.Add(mb);
+            return list;
         }
 
         /// <summary>Destroys every object and clears the engine's state (between tests).</summary>
@@ -94,9 +97,25 @@ namespace UnityEngine
         static List<Coroutine> running = new List<Coroutine>();
         static List<(Object obj, float at)> toDestroy = new List<(Object, float)>();
 
-        internal static void Clear() { running.Clear(); toDestroy.Clear(); }
+        internal static readonly HashSet<MonoBehaviour> invokers = new HashSet<MonoBehaviour>();
+        /// <summary>Every script, collider and rigidbody made, in order (destroyed ones are dropped as they are met).</summary>
+        internal static readonly List<Component> Components = new List<Component>();
+        internal static void Clear() { running.Clear(); toDestroy.Clear(); invokers.Clear(); Components.Clear(); }
+        internal static void Register(Component c) { if (c is MonoBehaviour || c is Collider || c is Rigidbody) Components.Add(c); }
+
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        internal static bool Has(MonoBehaviour mb, string name)
+        {
+            if (mb.hooks == null) mb.hooks = new[] { "Update", "LateUpdate" }.Where(n => FindMethod(mb.GetType(), n) != null).ToArray();
+            return Array.IndexOf(mb.hooks, name) >= 0;
+        }
 
         internal static MethodInfo FindMethod(Type t, string name)
+        {
+            if (!methods.TryGetValue((t, name), out MethodInfo found)) methods[(t, name)] = found = Lookup(t, name);
+            return found;
+        }
+        static MethodInfo Lookup(Type t, string name)
         {
             for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -173,15 +192,15 @@ namespace UnityEngine
 
         internal static void RunInvokes()
         {
-            foreach (GameObject g in Host.Objects.ToArray())
-                foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
-                    foreach (Invocation inv in mb.invokes.ToArray())
-                    {
-                        if (inv.at > Time.time || !g.activeInHierarchy && inv.rate >= 0) continue;
-                        if (inv.rate < 0) mb.invokes.Remove(inv); else inv.at += inv.rate;
-                        MethodInfo m = FindMethod(mb.GetType(), inv.method);
-                        if (m != null && !mb.destroyed) m.Invoke(mb, null);
-                    }
+            invokers.RemoveWhere(mb => mb.destroyed || mb.invokes.Count == 0);
+            foreach (MonoBehaviour mb in invokers.ToArray())
+                foreach (Invocation inv in mb.invokes.ToArray())
+                {
+                    if (inv.at > Time.time || !mb.go.activeInHierarchy && inv.rate >= 0) continue;
+                    if (inv.rate < 0) mb.invokes.Remove(inv); else inv.at += inv.rate;
+                    MethodInfo m = FindMethod(mb.GetType(), inv.method);
+                    if (m != null && !mb.destroyed) m.Invoke(mb, null);
+                }
         }
 
         internal static void Destroy(Object obj, float t)
@@ -262,6 +281,7 @@ namespace UnityEngine
             {
                 Component n = (Component)Activator.CreateInstance(c.GetType(), true);
                 n.go = g; n.name = g.name;
+                Register(n);
                 g.components.Add(n);
                 map[c] = n;
             }

@@ -103,6 +103,7 @@ namespace UnityEngine
             c.go = this;
             c.name = name;
             components.Add(c);
+            Engine.Register(c);
             if (activeInHierarchy) Engine.Awaken(c);
             return c;
         }
@@ -175,6 +176,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, started;
+        [NonSerialized] internal string[] hooks;
         [NonSerialized] internal List<Coroutine> coroutines = new List<Coroutine>();
         [NonSerialized] internal List<Engine.Invocation> invokes = new List<Engine.Invocation>();
 
@@ -185,8 +187,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines.ToArray()) if (c.MethodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
 
-        public void Invoke(string methodName, float time) { invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = repeatRate }); }
+        public void Invoke(string methodName, float time) { Engine.invokers.Add(this); invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = -1 }); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokers.Add(this); invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = repeatRate }); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
         public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }

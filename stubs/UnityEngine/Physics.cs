@@ -148,9 +148,8 @@ namespace UnityEngine
         static List<Collider> Colliders(int layerMask)
         {
             List<Collider> list = new List<Collider>();
-            foreach (GameObject go in Host.Objects)
-                if ((layerMask & (1 << go.layer)) != 0 && go.activeInHierarchy)
-                    foreach (Component c in go.components) if (c is Collider col && col.Live) list.Add(col);
+            foreach (Component c in Engine.Components)
+                if (c is Collider col && (layerMask & (1 << c.gameObject.layer)) != 0 && col.Live) list.Add(col);
             return list;
         }
 
@@ -168,8 +167,8 @@ namespace UnityEngine
 
         static void Step(float dt)
         {
-            foreach (GameObject go in Host.Objects)
-                if (go.activeInHierarchy) foreach (Component c in go.components) if (c is Rigidbody rb && !rb.destroyed) rb.Step(dt);
+            foreach (Component c in Engine.Components.ToArray())
+                if (c is Rigidbody rb && !rb.destroyed && rb.gameObject.activeInHierarchy) rb.Step(dt);
 
             // A pair counts when one is a trigger and they belong to different Rigidbodies (on the object or a parent), or one to none.
             List<Collider> cols = Colliders(-1);
