@@ -15,7 +15,7 @@ public static class Program
         SceneManager.sceneLoaded += (scene, mode) => { Scenes.BuildScene(scene.name); reached = scene.name; };
 
         Scenes.BuildTitleScene();
-        Host.Run(2f);
+        Host.Run(2f);   // the title takes touches once its "touch to start" first turns white, 1.5 s in
         Host.Touch(new Vector2(960, 540), TouchPhase.Began);
         bool loaded = Host.RunUntil(() => reached != null, 20f);
         Host.Run(3f);

@@ -259,7 +259,8 @@ public class UserManager : MonoBehaviour {
 	}
 
 	public ELEMENT_TYPE GetUnlockedBracer() {
-		return RandomUnlocked(bracers.ConvertAll(b => b.type), ElementsStore.instance.GetBracer);
+		// Not the soft leather bracer: it has no skill to use (GUIManager.SetBracer), so its quest could never progress.
+		return RandomUnlocked(bracers.ConvertAll(b => b.type).FindAll(t => !t.Equals(ELEMENT_TYPE.BRACER_SOFT_LEATHER)), ElementsStore.instance.GetBracer);
 	}
 
 	public ELEMENT_TYPE GetUnlockedTower() {

@@ -179,7 +179,7 @@ public class ConstructionTests : Game
     {
         Level(Scenes.Wave(30, 1, ELEMENT_TYPE.ENEMY_MEDIEVAL));
         GameObject prefab = ElementsStore.instance.GetElement(type);
-        if (prefab.GetComponent<TowerAttackFire>() is TowerAttackFire fire) fire.fireBall.GetComponent<ParabolicMove>().duration = 0.4f;
+        if (prefab.GetComponent<TowerAttackFire>() is TowerAttackFire fire) fire.fireBall.GetComponent<ParabolicMove>().duration = 0.15f;
         if (prefab.GetComponent<TowerAttackPoison>() is TowerAttackPoison poison) poison.bulletPrefab.GetComponent<LinearMove>().speed = 40;
         WaitForStartBattle();
         Towers tower = Build<Towers>(spots[1], type);
@@ -211,8 +211,7 @@ public class ConstructionTests : Game
         Assert.Equal(held, enemy.transform.position);
         Assert.True(Host.RunUntil(() => item == null, 5));
         Assert.True(spots[2].gameObject.activeSelf);
-        Host.Run(0.5f);
-        Assert.True(enemy.transform.position.z < held.z - 0.5f);
+        Assert.True(Host.RunUntil(() => enemy.transform.position.z < held.z - 1, 2));
     }
 
     /// <summary>A mushroom that attacks twice, a second apart: it poisons the enemy in its range twice, then fades and frees the spot.</summary>

@@ -41,8 +41,8 @@ namespace UnityEngine
             Time.unscaledTime += dt;
             Input.touchList = pendingTouches.ToArray();
             pendingTouches.Clear();
-            FixedStep?.Invoke(Time.deltaTime);
             foreach (MonoBehaviour mb in Live(m => !m.started && m.awoken && !m.go.doomed)) if (!mb.started) { mb.started = true; Engine.Call(mb, "Start"); }
+            FixedStep?.Invoke(Time.deltaTime);
             foreach (MonoBehaviour mb in Live(m => m.started && Engine.Has(m, "Update"))) Engine.Call(mb, "Update");
             Engine.RunCoroutines(false);
             Engine.RunInvokes();
@@ -280,7 +280,7 @@ namespace UnityEngine
             foreach (Component c in t.go.components)
             {
                 Component n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.go = g; n.name = g.name;
+                n.go = g;
                 Register(n);
                 g.components.Add(n);
                 map[c] = n;

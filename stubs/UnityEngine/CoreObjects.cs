@@ -12,7 +12,11 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool destroyed;
         [NonSerialized] string objName;
-        public string name { get { return objName; } set { objName = value; } }
+        public string name
+        {
+            get { return this is Component c && c.go != null ? c.go.name : objName; }
+            set { if (this is Component c && c.go != null) c.go.name = value; else objName = value; }
+        }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static bool operator ==(Object a, Object b) { bool an = IsNull(a), bn = IsNull(b); return an || bn ? an && bn : ReferenceEquals(a, b); }
@@ -101,7 +105,6 @@ namespace UnityEngine
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
-            c.name = name;
             components.Add(c);
             Engine.Register(c);
             if (activeInHierarchy) Engine.Awaken(c);
@@ -125,7 +128,8 @@ namespace UnityEngine
                 if (m == null) continue;
                 found = true;
                 ParameterInfo[] ps = m.GetParameters();
-                m.Invoke(c, ps.Length == 0 ? null : new[] { value ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) });
+                try { m.Invoke(c, ps.Length == 0 ? null : new[] { value ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) }); }
+                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
             }
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
