@@ -22,7 +22,7 @@ public class LocalizedAsset : MonoBehaviour
         GameManager.OnLanguageChanged -= UpdateText;
     }
 
-    public void UpdateText()
+    public virtual void UpdateText()
     {
         if (!string.IsNullOrEmpty(localizedKey))
         {

@@ -6,23 +6,12 @@ using UnityEngine.UI;
 /// Writes two localized texts, joined by a space, into the Text beside it (a quest's action and
 /// its item, e.g. "Kill enemies with" + "Fire Arrow").
 /// </summary>
-public class LocalizedCombinedAsset : MonoBehaviour
+public class LocalizedCombinedAsset : LocalizedAsset
 {
     public string firstLocalizedKey;
     public string secondLocalizedKey;
 
-    void OnEnable()
-    {
-        GameManager.OnLanguageChanged += UpdateText;
-        UpdateText();
-    }
-
-    void OnDisable()
-    {
-        GameManager.OnLanguageChanged -= UpdateText;
-    }
-
-    public void UpdateText()
+    public override void UpdateText()
     {
         if (!string.IsNullOrEmpty(firstLocalizedKey))
         {

@@ -7,17 +7,6 @@ using Xunit;
 [Collection("engine")]
 public class AdsTests : Game
 {
-    /// <summary>A player past the tutorial (quests rolled, chest videos offered), in the menu.</summary>
-    static GUIManagerMenu Menu()
-    {
-        Host.SetScreen(1920, 1080);
-        foreach (string k in new[] { "TUTORIAL", "FTUE_DONE", "TUTORIAL_BARRICADE", "TUTORIAL_BRACER" }) PlayerPrefsX.SetBool(k, true);
-        Host.SetScene("1_MainMenu");
-        GUIManagerMenu menu = Scenes.BuildMainMenuScene();
-        Host.Step();
-        return menu;
-    }
-
     /// <summary>Level 1 (two waves of one knight each) played until the knight reaches the archer: the continue offer is up.</summary>
     static LevelSettings LostLevel()
     {

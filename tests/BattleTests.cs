@@ -18,14 +18,12 @@ public class BattleTests : Game
     const ET Knight = ET.ENEMY_MEDIEVAL, Squire = ET.ENEMY_ESCUDERO;
     static readonly Vector2 Middle = new Vector2(960, 540);
 
-    static void Until(Func<bool> condition, float seconds) { Assert.True(Host.RunUntil(condition, seconds)); }
     static bool Shown(Component c) { return c.gameObject.activeSelf; }
     static EnemyController Prefab(ET kind) { return ElementsStore.instance.GetElement(kind).GetComponent<EnemyController>(); }
     static CharacterController Archer { get { return LevelSettings.instance.characterController; } }
     static GUIManager Gui { get { return LevelSettings.instance.guiManager; } }
     static EnemyController Enemy(int i = 0) { return LevelSettings.instance.stageInfo.waves[0].enemyList[i].enemyScript; }
     static void Exit(int waypoint, ES state) { LevelSettings.instance.stageInfo.paths[0].wayPointsInit[waypoint].GetComponent<WayPointLogic>().exitState = state; }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
     static void Is(TS step) { Assert.Equal(step, TutorialManager.instance.currentStep); }
     static void Reach(TS step, float seconds) { Until(() => TutorialManager.instance.currentStep == step, seconds); }
     static string Reason() { return PersistentDataObject.instance.GetString(STRING_PARAMS.terminationReason); }

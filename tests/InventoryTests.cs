@@ -16,9 +16,7 @@ using QT = QuestManager.QUEST_TYPES;
 [Collection("engine")]
 public class InventoryTests : Game
 {
-    static void Until(Func<bool> condition, float seconds) { Assert.True(Host.RunUntil(condition, seconds)); }
     static Text Label(Component c, string path) { return c.transform.Find(path).GetComponent<Text>(); }
-    static Button MainButton(GUIManagerMenu menu, string name) { return menu.mainPanel.transform.Find(name).GetComponent<Button>(); }
 
     /// <summary>A player in the menu (past the tutorial unless told), with the menu's badges hidden as the scene has them.</summary>
     static GUIManagerMenu Menu(bool tutorialDone = true)

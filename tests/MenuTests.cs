@@ -15,21 +15,7 @@ public class MenuTests : Game, IDisposable
     void IDisposable.Dispose() { SceneManager.sceneLoaded -= OnSceneLoaded; Dispose(); }
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode) { Scenes.BuildScene(scene.name); }
 
-    static void Until(Func<bool> condition, float seconds) { Assert.True(Host.RunUntil(condition, seconds)); }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
 
-    /// <summary>A player past the tutorial, in the menu.</summary>
-    static GUIManagerMenu Menu()
-    {
-        Host.SetScreen(1920, 1080);
-        foreach (string k in new[] { "TUTORIAL", "FTUE_DONE", "TUTORIAL_BARRICADE", "TUTORIAL_BRACER" }) PlayerPrefsX.SetBool(k, true);
-        Host.SetScene("1_MainMenu");
-        GUIManagerMenu menu = Scenes.BuildMainMenuScene();
-        Host.Step();
-        return menu;
-    }
-
-    static Button MainButton(GUIManagerMenu menu, string name) { return menu.mainPanel.transform.Find(name).GetComponent<Button>(); }
     static Button Close(GameObject panel) { return panel.transform.Find("CloseButton").GetComponent<Button>(); }
     static LevelManager.LevelInfo Level(int i) { return LevelManager.instance.levels[i]; }
 

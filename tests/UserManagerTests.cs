@@ -9,18 +9,6 @@ using Xunit;
 [Collection("engine")]
 public class UserManagerTests : Game
 {
-    /// <summary>A player past the tutorial, in the menu.</summary>
-    static GUIManagerMenu Menu()
-    {
-        Host.SetScreen(1920, 1080);
-        foreach (string k in new[] { "TUTORIAL", "FTUE_DONE", "TUTORIAL_BARRICADE", "TUTORIAL_BRACER" }) PlayerPrefsX.SetBool(k, true);
-        Host.SetScene("1_MainMenu");
-        GUIManagerMenu menu = Scenes.BuildMainMenuScene();
-        Host.Step();
-        return menu;
-    }
-
-    static Button MainButton(GUIManagerMenu menu, string name) { return menu.mainPanel.transform.Find(name).GetComponent<Button>(); }
     static string Amount(Button b) { return b.transform.Find("Amount").GetComponent<Text>().text; }
 
     /// <summary>Level 1 chosen on the map, its details shown: the level panel's equipment button opens the equipment panel.</summary>
