@@ -158,4 +158,21 @@ public class AdsTests : Game
         Assert.True(old == null);
         Assert.Equal(free, quests.activeQuests[0].quest.questType);
     }
+
+    [Fact]
+    public void SettingsHideTheirPanelDownAndPauseShowsAnInterstitial()
+    {
+        GUIManagerMenu menu = Menu();
+        MainButton(menu, "SettingsButton").onClick.Invoke();
+        Assert.True(menu.settingsPanel.activeSelf);
+        Assert.False(menu.settingsPanel.transform.Find("PanelDown").gameObject.activeSelf);
+        UserManager.instance.selectedArrows = UserManager.instance.arrows.ToList();
+        Host.SetScene("2_Level");
+        LevelSettings level = Scenes.BuildLevelScene();
+        Host.Step();
+        Assert.Equal(0, Fyber.Ads.InterstitialsShown);
+        level.guiManager.pauseButton.onClick.Invoke();
+        Assert.True(level.guiManager.pause.activeSelf);
+        Assert.Equal(1, Fyber.Ads.InterstitialsShown);
+    }
 }

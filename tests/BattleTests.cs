@@ -328,6 +328,52 @@ public class BattleTests : Game
         Assert.False(Archer.bracerParticles.activeSelf);
     }
 
+    /// <summary>The other skills, fired by the button on a squire (health 100) put at z=4, the rains' waypoints moved onto it.</summary>
+    [Theory]
+    [InlineData(ET.BRACER_GOBLIN, null)] // the store's: towers +50% while on
+    [InlineData(ET.BRACER_MITHRIL, null)] // the store's: meteors
+    [InlineData(ET.BRACER_ADAMANTIUM, typeof(SkillRainThunderbolts))]
+    [InlineData(ET.BRACER_DARK_ELVEN, typeof(SkillWave))]
+    [InlineData(ET.BRACER_VOODOO, typeof(SkillStoleLife))]
+    public void EachBracerSkillTakesItsOwnEffect(ET type, Type skill)
+    {
+        Managers();
+        Bracer b = skill == null ? ElementsStore.instance.GetElement(type).GetComponent<Bracer>() : Scenes.BracerPrefab(type, 0, skill);
+        UserManager.instance.AddBracer(b);
+        UserManager.instance.SetSelectedBracer(UserManager.instance.bracers.IndexOf(b));
+        b.reloadTimeSkill = 1;
+        if (b.GetComponent<SkillImproveTowerDamage>()) b.GetComponent<SkillImproveTowerDamage>().percentage = 50;
+        if (b.GetComponent<SkillRain>() is SkillRain r) { r.numElements = 3; r.timeBetweenElements = 0.2f; r.maxRandomRadius = 0; r.damagePerElement = new Damage { damage = 30 }; }
+        if (b.GetComponent<SkillRainThunderbolts>()) b.GetComponent<SkillRainThunderbolts>().thunderPrefab = Scenes.Make<LineRenderer>("Bolt", null).gameObject;
+        if (b.GetComponent<SkillWave>() is SkillWave w) // its strips roll along their -z: turned to face the enemies
+        { w.damage = new Damage { damage = 30 }; foreach (Transform t in w.poisonWaveEffect.transform) t.localEulerAngles = new Vector3(0, 180, 0); }
+        Prefab(Squire).sensibleToDamage = DT.FIRE;
+        Prefab(Squire).healthLevel[0] = 100;
+        LevelSettings level = Level(Squire);
+        Prefab(Squire).speedMoving = 20;
+        Exit(1, ES.STOP);
+        Battle();
+        EnemyController e = Enemy();
+        Until(() => e.currentState == ES.STOP, 5);
+        for (int i = 0; i < 4; i++) Exit(i, ES.STOP); // moved, it stays
+        e.transform.position = new Vector3(0, 0, 4);
+        foreach (WayPointLogic p in level.stageInfo.GetComponentsInChildren<WayPointLogic>()) p.transform.position = e.transform.position;
+        int stolen = 0;
+        SkillStoleFromEnemy.StoleFromEnemyEvent count = () => stolen++;
+        SkillStoleFromEnemy.OnStoleFromEnemy += count;
+        Until(() => Gui.skillImage.fillAmount >= 1f, 3);
+        Gui.bracerButton.onClick.Invoke();
+        SkillStoleFromEnemy.OnStoleFromEnemy -= count;
+        Assert.True(!Gui.bracerButton.interactable && e.health == 100);
+        Assert.Equal(skill != typeof(SkillStoleLife), Archer.bracerParticles.activeSelf);
+        if (skill == typeof(SkillStoleLife)) { Assert.Equal(1, stolen); return; } // told to the enemies, over at once
+        if (type == ET.BRACER_GOBLIN) { e.GetDamageNormal(new Damage { damage = 20 }); Assert.Equal(100 - 30, e.health); } // a tower's shot
+        else Until(() => e.health < 100, 5);
+        Until(() => !Archer.bracerParticles.activeSelf && !Archer.bracerScript.skillActived, 11);
+        if (type == ET.BRACER_GOBLIN) { e.GetDamageNormal(new Damage { damage = 20 }); Assert.Equal(100 - 30 - 20, e.health); }
+        if (skill == typeof(SkillWave)) Assert.Equal(100 - 30, e.health); // its four strips hit an enemy once
+    }
+
     // 7. Pause, resume, abandon
     [Fact]
     public void PauseStopsTimeResumeRestartsMenuLeaves()
