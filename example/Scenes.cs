@@ -393,6 +393,7 @@ public static class Scenes
         g.GetComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
         g.tag = "Enemy"; g.layer = LayerMask.NameToLayer("HitNormal");
         g.transform.position = new Vector3(0, 0, 500);
+        g.transform.rotation = Quaternion.Euler(0, 180, 0);   // facing down the path, towards the archer
         Rigidbody body = g.GetComponent<Rigidbody>(); body.isKinematic = true; body.useGravity = false;
         Anim(Obj("Model", g.transform));
         GameObject head = Obj("Head", g.transform);

@@ -29,7 +29,6 @@ public class UserManagerTests : Game
         user.selectedArrows.Add(new UserManager.ArrowAmount { arrow = user.arrows[1].arrow });
         EnemyController viking = ElementsStore.instance.GetElement(ELEMENT_TYPE.ENEMY_VIKINGO).GetComponent<EnemyController>();
         viking.speedMoving = 5;
-        viking.transform.rotation = Quaternion.Euler(0, 180, 0);   // facing down its path, towards the archer
         LevelManager.instance.levels[0].stageInfo = Scenes.StagePrefab("Stage", waves);
         LevelManager.instance.levelStateSelected = LevelManager.LEVEL_STATE.EASY;
         Host.SetScene("2_Level");
