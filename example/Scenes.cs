@@ -816,6 +816,7 @@ public static class Scenes
         Fill(gui);
         foreach (GameObject shut in new[] { gui.victory, gui.gameOver, gui.pause, gui.videoPanel, gui.backgroundChest, gui.sureStartBattlePanel, gui.buildYourTowers,
             gui.easyStar.gameObject, gui.mediumStar.gameObject, gui.hardStar.gameObject, gui.gameOverParticles.gameObject }) shut.SetActive(false);
+        gui.buildYourTowers.transform.localPosition = new Vector3(0, 300, 0);   // the banner's place, in the upper HUD
         On(Btn("ResumeButton", gui.pause.transform), gui.PauseUnpauseGame);
         On(Btn("AbandonButton", gui.pause.transform), gui.AbandonGame);
         On(Btn("ConfirmButton", gui.sureStartBattlePanel.transform), gui.ConfirmStartBattle);

@@ -33,6 +33,10 @@ public class Arrow : MonoBehaviour, IPooleableObject
 
     public ELEMENT_TYPE type = ELEMENT_TYPE.ARROW_DEFAULT;
 
+    // The quiver slot whose pool handed this arrow out; set by CharacterController.CreateArrow.
+    [HideInInspector]
+    public int poolIndex;
+
     #region Sounds
     [Header("Sounds")]
     public AudioClip clothImpactSound;
@@ -236,8 +240,8 @@ public class Arrow : MonoBehaviour, IPooleableObject
         StopCoroutine(deactiveArrowCoroutine);
 
         ResetArrow();
-        // It is released to the pool at the current arrowIndex.
-        LevelSettings.instance.characterController.arrowPools[LevelSettings.instance.characterController.arrowIndex].Release(this);
+        // It goes back to the pool it was taken from, even if another slot is selected now.
+        LevelSettings.instance.characterController.arrowPools[poolIndex].Release(this);
         gameObject.transform.parent = LevelSettings.instance.characterController.arrowParent;
         gameObject.SetActive(false);
     }

@@ -89,7 +89,7 @@ public class ArrowMultiple : Arrow
         StopCoroutine(deactiveArrowCoroutine);
 
         ResetArrow();
-        LevelSettings.instance.characterController.arrowPools[LevelSettings.instance.characterController.arrowIndex].Release(this);
+        LevelSettings.instance.characterController.arrowPools[poolIndex].Release(this);
         gameObject.transform.parent = LevelSettings.instance.characterController.arrowParent;
 
         StartCoroutine(WaitForDeactivate());

@@ -433,6 +433,7 @@ public class CharacterController : MonoBehaviour
     {
         Utils.Log("CreateArrow1");
         Arrow a = arrowPools[arrowIndex].Take(true);
+        a.poolIndex = arrowIndex;
 
         a.transform.parent = arrowParent;
         a.transform.localPosition = Vector3.zero;

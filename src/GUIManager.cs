@@ -180,6 +180,7 @@ public class GUIManager : MonoBehaviour
 		posQuiverBoxPanel					= quiverBoxPanel.transform.position;
 		posRecoverArrowsButton				= recoverArrowsButton.transform.position;
 		posGemsObject						= gemsObject.transform.position;
+		posBuildYourTowersPanel				= buildYourTowers.transform.position;
 		recoverArrowsCost.text              = UserManager.instance.recoverArrowsCost.ToString();
 		
         startBattleButton.gameObject.SetActive(false);
@@ -951,7 +952,8 @@ public class GUIManager : MonoBehaviour
     public void AbandonGame() {
         AnalyticsManager.instance.MissionAbandoned();
 
-        SoundManager.instance.PlayClip(buttonSound);
+        // Like the menu button, it unpauses (with the button sound) before leaving the level.
+        PauseUnpauseGame();
         GameManager.instance.LoadScene("1_MainMenu");
     }
 

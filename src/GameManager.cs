@@ -235,8 +235,7 @@ public class GameManager : MonoBehaviour {
             // Total Stars Earned Info
             stars = PlayerPrefsX.GetInt("STARS", 0);
 
-            // This writes the loaded volumes back and pauses the AudioListener when both are zero.
-            // Nothing here unpauses it.
+            // This writes the loaded volumes back and pauses the AudioListener only when both are zero.
             ChangeSound();
 
             // FTUE Done
@@ -484,9 +483,7 @@ public class GameManager : MonoBehaviour {
         PlayerPrefsX.SetFloat("MUSIC_ACTIVE", musicVolume);
 
         // The listener is paused only when both volumes are exactly zero.
-        if (soundVolume.Equals(0) && musicVolume.Equals(0)) {
-            AudioListener.pause = true;
-        }
+        AudioListener.pause = soundVolume.Equals(0) && musicVolume.Equals(0);
     }
 
     public void FtueDone()

@@ -162,9 +162,9 @@ public class LevelSelectedPanel : MonoBehaviour{
 	/// </summary>
 	void ChangeInfoUI(LevelManager.LEVEL_STATE state, bool precharge = false){
 		ResetButtons(precharge);
-		// missionClear is true only when the chosen difficulty is below the saved state of
-		// LevelManager.levelSelected, which may differ from this panel's level.
-		if (!state.Equals(LevelManager.LEVEL_STATE.UNCOMPLETED) && state < LevelManager.instance.levels[LevelManager.instance.levelSelected].levelInfoData.levelState)
+		// missionClear is true only when the chosen difficulty is below the saved state of this
+		// panel's level.
+		if (!state.Equals(LevelManager.LEVEL_STATE.UNCOMPLETED) && state < levelInfo.levelInfoData.levelState)
 			PersistentDataObject.instance.SetBool(BOOL_PARAMS.missionClear, true);
 		else
 			PersistentDataObject.instance.SetBool(BOOL_PARAMS.missionClear, false);

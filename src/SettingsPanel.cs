@@ -26,7 +26,7 @@ public class SettingsPanel : MonoBehaviour {
     
     /// <summary>
     /// Music is either on or off, with volume 1 or 0. The value is stored on GameManager, applied
-    /// to the SoundManager, and then UpdateSoundInfo is called.
+    /// to the SoundManager, and then EventsManager.CastChangeSound is raised.
     /// </summary>
     public void SetMusic(bool actived)
     {
@@ -39,7 +39,7 @@ public class SettingsPanel : MonoBehaviour {
             GameManager.instance.musicVolume = 0.0f;
         }
         SoundManager.instance.SetVolumeMusic(GameManager.instance.musicVolume); 
-        GameManager.instance.UpdateSoundInfo();
+        EventsManager.CastChangeSound();
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ public class SettingsPanel : MonoBehaviour {
             GameManager.instance.soundVolume = 0.0f;
         }
         SoundManager.instance.SetVolumeAll(GameManager.instance.soundVolume);
-        GameManager.instance.UpdateSoundInfo();
+        EventsManager.CastChangeSound();
     }
 
     /// <summary>

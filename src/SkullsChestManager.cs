@@ -101,12 +101,12 @@ public class SkullsChestManager : MonoBehaviour {
 		Utils.Log(GameManager.instance.nextSkullChestUnlock.ToString());
 
 		// Unlocked when skulls are already held, when the first chest was never opened, or when
-		// today's 15:00 is at or past the stored next unlock. AddSkulls re-reads the saved count,
-		// so UnlockSkullChest runs after it and clears the isCompleted flag that AddSkulls may
-		// have set.
-		if (skullsGained > 0 || !GameManager.instance.firstSkullChestOpened || DateTime.Compare(unlockTime, GameManager.instance.nextSkullChestUnlock) >= 0) {
+		// now is at or past the stored next unlock. AddSkulls adds only what the saved count holds
+		// beyond the count held here, so UnlockSkullChest runs after it and clears the isCompleted
+		// flag that AddSkulls may have set.
+		if (skullsGained > 0 || !GameManager.instance.firstSkullChestOpened || DateTime.Compare(DateTime.Now, GameManager.instance.nextSkullChestUnlock) >= 0) {
 			Utils.Log("SkullChestUnlocked");
-			AddSkulls(GameManager.instance.skullsGained);
+			AddSkulls(GameManager.instance.skullsGained - skullsGained);
 			UnlockSkullChest();
 			
 			// This is needed because UnlockSkullChest reset isCompleted and the full sprite, so a

@@ -162,6 +162,25 @@ public class BattleTests : Game
         Assert.Equal(1, PersistentDataObject.instance.GetInt(INT_PARAMS.missionBasicArrows)); // slot 0 only
     }
 
+    [Fact]
+    public void ALandedArrowGoesBackToItsOwnSlotsPoolWhateverSlotIsPickedNow()
+    {
+        Level(Knight);
+        Battle();
+        Gui.items[3].onClick.Invoke();
+        Shoot();   // a poison arrow flies
+        Until(() => Archer.currentState == CS.IDLE_TENSE, 3);
+        Gui.items[0].onClick.Invoke();   // the default slot, picked while it flies
+        Host.Run(5f);   // it lands and is put away
+        for (int i = 0; i <= Archer.poolSize; i++)
+        {
+            Assert.Equal(ET.ARROW_DEFAULT, Held().type);
+            Archer.ThrowArrow();
+            Archer.ChangeState(CS.PUT_DOWN_ARROW);
+            Host.Step();
+        }
+    }
+
     // 4. Hits
     [Fact]
     public void ArrowKillsAnEnemyWhichAddsASkullAndEndsTheWave()
@@ -394,6 +413,17 @@ public class BattleTests : Game
         Gui.menuButton.onClick.Invoke();
         Assert.Equal(1f, Time.timeScale);
         Until(() => Scene() == "1_MainMenu", 10);
+    }
+
+    [Fact]
+    public void AbandonFromThePauseLeavesForTheMenuUnpaused()
+    {
+        Level(Knight);
+        Battle();
+        Gui.pauseButton.onClick.Invoke();
+        Gui.pause.transform.Find("AbandonButton").GetComponent<Button>().onClick.Invoke();
+        Until(() => Scene() == "1_MainMenu", 10);
+        Assert.True(Time.timeScale == 1 && !GameManager.instance.isPaused);
     }
 
     // 8. Death, continue and game over

@@ -76,6 +76,9 @@ public class ConstructionTests : Game
         Assert.Equal("40", gui.extoplasmText.text);
         Assert.True(gui.buildYourTowers.activeSelf);
         Assert.False(gui.startBattleButton.gameObject.activeSelf);
+        float place = gui.buildYourTowers.transform.position.y + 18;   // Awake starts the banner 18 below its place
+        Host.Run(1.2f);
+        Assert.Equal(place, gui.buildYourTowers.transform.position.y, 2);   // slid in, it stays a while
 
         WaitForStartBattle();
         Assert.False(gui.buildYourTowers.activeSelf);

@@ -56,9 +56,10 @@ public class InventoryTests : Game
         knight.GetDamageNormal(new Damage { damage = 1000, originDamage = origin }, by);
     }
 
-    /// <summary>The pause panel's abandon button, back to the menu.</summary>
+    /// <summary>Pause, then the pause panel's abandon button, back to the menu.</summary>
     static void Abandon(LevelSettings level)
     {
+        level.guiManager.pauseButton.onClick.Invoke();
         level.guiManager.pause.transform.Find("AbandonButton").GetComponent<Button>().onClick.Invoke();
         Until(() => SceneManager.GetActiveScene().name == "1_MainMenu" && LevelSettings.instance == null, 10);
     }
@@ -361,5 +362,39 @@ public class InventoryTests : Game
         menu.CloseChestPanel();
         Host.Step();
         Assert.Equal((true, true, false), (skulls.isActive, skulls.progressBar.activeSelf, skulls.unlockLabel.activeSelf));
+    }
+
+    [Fact]
+    public void TheMapTakesTheSavedSkullsAsTheyAreEachTimeItShows()
+    {
+        PlayerPrefsX.SetInt("SKULLS_GAINED", 37);
+        GUIManagerMenu menu = Menu();
+        OpenInventory(menu).backButton.onClick.Invoke();   // the map shows again
+        Assert.Equal((37, "37/50", false), (SkullsChestManager.instance.skullsGained, SkullsChestManager.instance.skullInfo.text, SkullsChestManager.instance.isCompleted));
+    }
+
+    /// <summary>Puts the machine's clock in the whole-hour zone where it is now that hour of the day; null puts it back.</summary>
+    static void LocalHour(int? hour)
+    {
+        int o = ((hour ?? 0) - DateTime.UtcNow.Hour + 48) % 24;
+        Environment.SetEnvironmentVariable("TZ", hour == null ? null : "Etc/GMT" + (o > 12 ? "+" + (24 - o) : "-" + o));
+        TimeZoneInfo.ClearCachedData();
+    }
+
+    [Fact]
+    public void ASkullChestOpenedInTheMorningStaysLockedUntilThreeOClock()
+    {
+        LocalHour(10);
+        try
+        {
+            GUIManagerMenu menu = Menu();
+            SkullsChestManager skulls = SkullsChestManager.instance;
+            skulls.AddSkulls(50);
+            skulls.skullChestButton.onClick.Invoke();   // opened at ten
+            menu.CloseChestPanel();   // back on the map
+            Assert.Equal(DateTime.Today.AddHours(15), GameManager.instance.nextSkullChestUnlock);
+            Assert.Equal((false, true), (skulls.isActive, skulls.unlockLabel.activeSelf));
+        }
+        finally { LocalHour(null); }
     }
 }

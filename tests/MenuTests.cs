@@ -108,6 +108,21 @@ public class MenuTests : Game, IDisposable
         showing(medium ? 1 : hard ? 2 : 0);
     }
 
+    // 2. missionClear tells of the panel's own level, not of the level started last
+    [Fact]
+    public void MissionClearIsTheChosenDifficultyAgainstThePanelsOwnLevel()
+    {
+        GUIManagerMenu menu = Menu();
+        Level(0).levelInfoData.levelState = LS.MEDIUM;
+        LevelManager.instance.levelSelected = 0;   // level 1 was the last one started
+        OpenLevel(menu, 1, LS.UNCOMPLETED);
+        Assert.False(PersistentDataObject.instance.GetBool(BOOL_PARAMS.missionClear));
+        menu.levelSelectedPanelScript.closeButton.onClick.Invoke();
+        LevelManager.instance.levelSelected = 1;
+        OpenLevel(menu, 0, LS.MEDIUM).easyButton.onClick.Invoke();
+        Assert.True(PersistentDataObject.instance.GetBool(BOOL_PARAMS.missionClear));
+    }
+
     // 2. Play: the equipment panel with enough energy, else the energy refill (which refreshes the panel)
     [Fact]
     public void PlayWithoutEnoughEnergyOffersTheRefillAndWithEnoughOpensTheEquipment()
@@ -275,7 +290,23 @@ public class MenuTests : Game, IDisposable
         Assert.True(menu.menuCamera.activeSelf && main.activeSelf);
     }
 
-    // 6. The menu part of the tutorial: from the tutorial chest to the second battle
+    // 6. Settings: a volume turned on again brings the sound back, even after a restart with both off
+    [Fact]
+    public void TurningAVolumeOnUnpausesTheSoundThatBothVolumesOffPaused()
+    {
+        SettingsPanel settings = Menu().settingsPanel.GetComponent<SettingsPanel>();
+        settings.musicOffButton.onClick.Invoke();
+        settings.soundsOffButton.onClick.Invoke();
+        Assert.True(AudioListener.pause);
+        Host.Reset();   // the game restarts with both saved off
+        settings = Menu().settingsPanel.GetComponent<SettingsPanel>();
+        Assert.True(AudioListener.pause);
+        settings.musicOnButton.onClick.Invoke();
+        Assert.False(AudioListener.pause);
+        Assert.Equal(1f, PlayerPrefsX.GetFloat("MUSIC_ACTIVE", 0f));
+    }
+
+    // 7. The menu part of the tutorial: from the tutorial chest to the second battle
     [Fact]
     public void TheMenuTutorialLeadsFromTheTutorialChestThroughInventoryLevelAndEquipmentToBattle()
     {
