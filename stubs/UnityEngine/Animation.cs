@@ -1,12 +1,14 @@
 // Stand-in for Unity's legacy animation (Animation, AnimationState, AnimationClip, AnimationEvent): nothing moves;
-// a clip played by name stays playing for its length (scaled time x speed), and its events call their function by
-// name (SendMessage) on the object when their time is reached.
+// a clip played by name stays playing for its length (scaled time x speed), or until stopped when its wrapMode is
+// Loop, and its events call their function by name (SendMessage) on the object when their time is reached.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+
     public class AnimationEvent
     {
         public string functionName;
@@ -17,6 +19,7 @@ namespace UnityEngine
     {
         /// <summary>Seconds; set by whoever builds the clip.</summary>
         public float length;
+        public WrapMode wrapMode;
         internal List<AnimationEvent> events = new List<AnimationEvent>();
         public void AddEvent(AnimationEvent evt) { events.Add(evt); }
     }
@@ -96,7 +99,8 @@ namespace UnityEngine
                 foreach (AnimationEvent e in s.clip.events.ToArray())
                     if (e.time >= from && (e.time < s.time || ended && e.time <= s.time) && !destroyed)
                         SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
-                if (ended) s.playing = false;
+                if (ended && s.clip.wrapMode == WrapMode.Loop) s.time -= s.clip.length;
+                else if (ended) s.playing = false;
             }
         }
     }

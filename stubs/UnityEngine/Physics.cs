@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics: Collider (Box, Sphere, Capsule, Mesh), Rigidbody, ForceMode,
-// PhysicMaterial, RaycastHit and Physics (Raycast, RaycastAll, OverlapSphere). Plain: shapes are world
-// axis-aligned boxes (rotation ignored; spheres stay spheres), bodies move by their velocity with gravity,
-// and trigger overlaps send OnTriggerEnter / OnTriggerExit once per frame (Host.FixedStep).
+// PhysicMaterial, RaycastHit and Physics (Raycast, RaycastAll, OverlapSphere, the layer collision matrix). Plain:
+// shapes are world axis-aligned boxes (rotation ignored; spheres stay spheres), bodies move by their velocity with
+// gravity, and trigger overlaps of layers that collide send OnTriggerEnter / OnTriggerExit once per frame
+// (Host.FixedStep).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -105,15 +106,25 @@ namespace UnityEngine
     {
         // Trigger pairs overlapping at the last step (either order matches).
         static readonly HashSet<(Collider, Collider)> pairs = new HashSet<(Collider, Collider)>(new PairComparer());
+        // The layer collision matrix: bit b of ignored[a] is set when layers a and b do not collide.
+        static readonly int[] ignored = new int[32];
 
 #pragma warning disable CA2255 // hooked when the library loads, so bodies and triggers run without a first call
         [ModuleInitializer]
         internal static void Hook()
         {
             Host.FixedStep += Step;
-            Host.Resetting += () => pairs.Clear();
+            Host.Resetting += () => { pairs.Clear(); Array.Clear(ignored, 0, 32); };
         }
 #pragma warning restore CA2255
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignored[layer1] |= 1 << layer2; ignored[layer2] |= 1 << layer1; }
+            else { ignored[layer1] &= ~(1 << layer2); ignored[layer2] &= ~(1 << layer1); }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (ignored[layer1] & (1 << layer2)) != 0; }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
@@ -170,7 +181,8 @@ namespace UnityEngine
             foreach (Component c in Engine.Components.ToArray())
                 if (c is Rigidbody rb && !rb.destroyed && rb.gameObject.activeInHierarchy) rb.Step(dt);
 
-            // A pair counts when one is a trigger and they belong to different Rigidbodies (on the object or a parent), or one to none.
+            // A pair counts when one is a trigger, their layers collide and they belong to different Rigidbodies (on the
+            // object or a parent), or one to none.
             List<Collider> cols = Colliders(-1);
             Bounds[] bounds = cols.ConvertAll(c => c.bounds).ToArray();
             Rigidbody[] bodies = cols.ConvertAll(c => c.GetComponentInParent<Rigidbody>()).ToArray();
@@ -180,7 +192,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider a = cols[i], b = cols[j];
-                    if (!(a.isTrigger || b.isTrigger) || bodies[i] == bodies[j] || !Overlap(a, bounds[i], b, bounds[j])) continue;
+                    if (!(a.isTrigger || b.isTrigger) || bodies[i] == bodies[j] || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)
+                        || !Overlap(a, bounds[i], b, bounds[j])) continue;
                     now.Add((a, b));
                     if (!pairs.Contains((a, b))) entered.Add((a, b));
                 }
