@@ -233,7 +233,12 @@ public static class Scenes
         if (skill == null) return b;
         Skill s = (Skill)Add(g, skill);
         s.bracer = b;
-        if (s is SkillRainMeteors rain) { rain.meteorPrefab = Bullet("Meteor", typeof(MeteorHitBehavior)); Add<Rigidbody>(rain.meteorPrefab); }
+        if (s is SkillRainMeteors rain) // its meteors wait at the pool until launched and fly straight, through one another
+        {
+            rain.meteorPrefab = Bullet("Meteor", typeof(MeteorHitBehavior));
+            rain.meteorPrefab.layer = MeteorLayer;
+            Add<Rigidbody>(rain.meteorPrefab).useGravity = false;
+        }
         if (s is SkillWave wave)
         {
             wave.poisonWaveEffect = Add<PoisonWave>(Obj("PoisonWave", Prefabs)).gameObject;
@@ -246,6 +251,9 @@ public static class Scenes
         }
         return b;
     }
+
+    /// <summary>The meteors' layer, one of the project's that the scripts do not name; it does not collide with itself.</summary>
+    public const int MeteorLayer = 16;
 
     static GameObject Detector(GameObject g, string layer)
     {
@@ -296,9 +304,11 @@ public static class Scenes
                 break;
             case "TOWER_FIRE":
                 model.gameObject.AddComponent<AnimationEventController>();
+                model["Attack_Tower_Fire"].clip.length = 1f; // the ball, thrown at 0.22 s, lands before the catapult reloads it
                 Add<TowerAnimationFire>(g);
                 TowerAttackFire fire = Add<TowerAttackFire>(g);
                 fire.fireBall = Bullet("FireBall", typeof(ParabolicMove));
+                fire.fireBall.GetComponent<ParabolicMove>().duration = 0.4f; // lands on a walking enemy
                 attack = fire;
                 break;
             case "TOWER_POISON":
@@ -307,6 +317,7 @@ public static class Scenes
                 Add<TowerAnimationPoison>(g);
                 TowerAttackPoison poison = Add<TowerAttackPoison>(g);
                 poison.bulletPrefab = Bullet("PoisonBall", typeof(LinearMove));
+                poison.bulletPrefab.GetComponent<LinearMove>().speed = 20; // crosses the tower's range before the enemy walks out of its way
                 attack = poison;
                 break;
             case "TOWER_STUN":
@@ -456,6 +467,7 @@ public static class Scenes
     /// </summary>
     public static void BuildPersistentManagers()
     {
+        Physics.IgnoreLayerCollision(MeteorLayer, MeteorLayer); // the project's physics settings: a rain's meteors, launched together, pass through one another
         Wake(Root<PersistentDataObject>("PersistentDataObject"));
         GameObject sound = Obj("SoundManager", null, false);
         sound.AddComponent<AudioSource>();
@@ -551,11 +563,12 @@ public static class Scenes
         menu.inventoryPanelScript = Panel<InventoryPanel>(m, false, 10);
         EquipmentPanel equipment = menu.equipmentPanelScript = Panel<EquipmentPanel>(m);
         Anim(equipment.anim.gameObject, "ShowBow", "Idle");
-        for (int i = 0; i < equipment.quiverButtons.Count; i++) Add<QuiverButton>(equipment.quiverButtons[i].gameObject).index = i;
+        for (int i = 0; i < equipment.quiverButtons.Count; i++) equipment.quiverButtons[i].gameObject.AddComponent<QuiverButton>().index = i; // arrowButton set by the panel
         Func<ELEMENT_TYPE, Transform, PreviewElement> preview = (t, under) => { PreviewElement p = Make<PreviewElement>(t.ToString(), under, false); p.type = t; return p; };
         equipment.bowPreviews = BowTypes.Select(t => preview(t, equipment.bowParent)).ToList();
         equipment.bracerPreviews = BracerTypes.Select(t => preview(t, equipment.bracerParent)).ToList();
         menu.questPanelScript = Panel<QuestPanel>(m, false, 4);
+        menu.questPanelScript.questNamesTexts = menu.questPanelScript.questNames.Select(n => n.GetComponent<Text>()).ToList();
         menu.levelSelectedPanelScript = Panel<LevelSelectedPanel>(m);
         menu.levelSelectedPanel = menu.levelSelectedPanelScript.gameObject;
         menu.levelUnlockPanelScript = Panel<LevelUnlockPanel>(m);
@@ -838,13 +851,20 @@ public static class Scenes
         messages.damageMessage = Make<Text>("DamageMessage", hud.transform).gameObject.AddComponent<MessageText>();
         Fill(messages);
 
+        // The archer: thrown objects hit the collider named "Character"; his tag is none his own arrows stop at.
         GameObject archer = Obj("Character", root);
+        archer.tag = "Player";
+        Add<SphereCollider>(archer);
         CharacterController character = level.characterController = archer.AddComponent<CharacterController>();
-        character.animationController = Add<CharacterAnimationController>(archer);
-        Clips(Anim(Obj("Model", archer.transform)), character.animationController);
+        CharacterAnimationController animations = character.animationController = Add<CharacterAnimationController>(archer);
+        foreach (AnimationClip c in new[] { animations.idle, animations.aimIdle, animations.tensing, animations.tensingIdle }) c.wrapMode = WrapMode.Loop;
+        Clips(Anim(Obj("Model", archer.transform)), animations);
         Fill(character);
         InputManager input = Add<InputManager>(archer);
-        input.sensivityRange = new[] { 0.05f, 0.1f, 0.15f, 0.2f };
+        // The reticle moves (drag px) x speed-up x deltaTime x sensitivity: at 60 fps it follows the finger when
+        // sensitivity x speed-up = 60. A drag across half the screen in a second is 11 to 16 px a frame (speed-up 1.5)
+        // on screens up to 1210 high, 21 px or more (speed-up 2) above.
+        input.sensivityRange = new[] { 40f, 40f, 40f, 30f };
 
         level.goldChest = Make<DropClick>("GoldChest", root);
         return Wake(level);

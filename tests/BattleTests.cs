@@ -50,9 +50,6 @@ public class BattleTests : Game
         if (waves.Length > 0) LevelManager.instance.levels[LevelManager.instance.levelSelected].stageInfo = Scenes.StagePrefab("Stage", waves);
         Host.SetScene("2_Level");
         LevelSettings level = Scenes.BuildLevelScene();
-        // The archer's idle, aim and draw clips loop: they play until the next state replaces them.
-        CharacterAnimationController a = Archer.animationController;
-        foreach (AnimationClip c in new[] { a.idle, a.aimIdle, a.tensing, a.tensingIdle }) c.length = float.PositiveInfinity;
         Host.Step();
         return level;
     }
@@ -274,8 +271,6 @@ public class BattleTests : Game
     public void ThrownObjectIsKnockedAwayByATouchElseKillsTheArcher(bool touch)
     {
         Level(ET.ENEMY_GALO);
-        Archer.tag = "Player"; // the scene gives the archer no collider for the throwable to reach
-        Scenes.Add<SphereCollider>(Archer.gameObject);
         Prefab(ET.ENEMY_GALO).speedMoving = 20;
         Exit(1, ES.THROW);
         Exit(2, ES.STOP);
@@ -357,7 +352,8 @@ public class BattleTests : Game
         Until(() => e.currentState == ES.STOP, 5);
         for (int i = 0; i < 4; i++) Exit(i, ES.STOP); // moved, it stays
         e.transform.position = new Vector3(0, 0, 4);
-        foreach (WayPointLogic p in level.stageInfo.GetComponentsInChildren<WayPointLogic>()) p.transform.position = e.transform.position;
+        if (b.GetComponent<SkillRain>()) // a rain falls on waypoints picked at random: all of them under the enemy
+            foreach (WayPointLogic p in level.stageInfo.GetComponentsInChildren<WayPointLogic>()) p.transform.position = e.transform.position;
         int stolen = 0;
         SkillStoleFromEnemy.StoleFromEnemyEvent count = () => stolen++;
         SkillStoleFromEnemy.OnStoleFromEnemy += count;

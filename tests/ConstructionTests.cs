@@ -166,7 +166,7 @@ public class ConstructionTests : Game
     /// <summary>
     /// A tower on the spot at x = 6 (facing the path, as the catapult and the poison tower start) lets the wave's
     /// enemy come up to its range untouched, then hits it. The fire ball and the poison ball land where the enemy was
-    /// when they were thrown: quick ones here, so the walking enemy is still there.
+    /// when they were thrown, quickly enough that the walking enemy is still there.
     /// </summary>
     [Theory]
     [InlineData(ELEMENT_TYPE.TOWER_EXPLOSIVE1)]
@@ -178,9 +178,6 @@ public class ConstructionTests : Game
     public void TowerHitsTheEnemyInItsRangeInTheActionPhase(ELEMENT_TYPE type)
     {
         Level(Scenes.Wave(30, 1, ELEMENT_TYPE.ENEMY_MEDIEVAL));
-        GameObject prefab = ElementsStore.instance.GetElement(type);
-        if (prefab.GetComponent<TowerAttackFire>() is TowerAttackFire fire) fire.fireBall.GetComponent<ParabolicMove>().duration = 0.15f;
-        if (prefab.GetComponent<TowerAttackPoison>() is TowerAttackPoison poison) poison.bulletPrefab.GetComponent<LinearMove>().speed = 40;
         WaitForStartBattle();
         Towers tower = Build<Towers>(spots[1], type);
         TowerAttack attack = tower.GetComponent<TowerAttack>();

@@ -151,7 +151,6 @@ public class InventoryTests : Game
         LevelManager.instance.levels[0].lvlButton.notCompletedButton.onClick.Invoke();
         menu.levelSelectedPanelScript.equipmentButton.onClick.Invoke();
         EquipmentPanel eq = menu.equipmentPanelScript;
-        foreach (Button b in eq.quiverButtons) b.GetComponent<QuiverButton>().arrowButton = null;   // set only by the panel
         Func<string> quiver = () => string.Join(" ", eq.quiverButtons.Select(b =>
             user.arrows.FirstOrDefault(a => a.arrow.GetComponent<ItemInfo>().gameIcon == b.image.sprite)?.arrow.type.ToString() ?? "-"));
         Func<string> selected = () => string.Join(" ", user.selectedArrows.Select(a => a.arrow.type));
