@@ -202,6 +202,7 @@ public static class Scenes
     static Arrow ArrowBody(GameObject g, Type script)
     {
         g.tag = "Arrow";
+        g.layer = ArrowLayer;
         Add<CapsuleCollider>(g).isTrigger = true;
         Make<TrailRenderer>("TrailRenderer", g.transform);
         Obj("ImpactPos", g.transform);
@@ -252,8 +253,11 @@ public static class Scenes
         return b;
     }
 
-    /// <summary>The meteors' layer, one of the project's that the scripts do not name; it does not collide with itself.</summary>
-    public const int MeteorLayer = 16;
+    /// <summary>
+    /// Layers of the project's that the scripts do not name: the meteors' (it does not collide with itself), and the
+    /// archer's and his arrows' (which do not collide with each other).
+    /// </summary>
+    public const int MeteorLayer = 16, ArcherLayer = 17, ArrowLayer = 18;
 
     static GameObject Detector(GameObject g, string layer)
     {
@@ -468,6 +472,7 @@ public static class Scenes
     public static void BuildPersistentManagers()
     {
         Physics.IgnoreLayerCollision(MeteorLayer, MeteorLayer); // the project's physics settings: a rain's meteors, launched together, pass through one another
+        Physics.IgnoreLayerCollision(ArrowLayer, ArcherLayer); // and the arrow held on the bow does not touch the archer
         Wake(Root<PersistentDataObject>("PersistentDataObject"));
         GameObject sound = Obj("SoundManager", null, false);
         sound.AddComponent<AudioSource>();
@@ -855,6 +860,7 @@ public static class Scenes
         // The archer: thrown objects hit the collider named "Character"; his tag is none his own arrows stop at.
         GameObject archer = Obj("Character", root);
         archer.tag = "Player";
+        archer.layer = ArcherLayer;
         Add<SphereCollider>(archer);
         CharacterController character = level.characterController = archer.AddComponent<CharacterController>();
         CharacterAnimationController animations = character.animationController = Add<CharacterAnimationController>(archer);

@@ -387,6 +387,7 @@ public class BattleTests : Game
         Until(() => !Archer.bracerParticles.activeSelf && !Archer.bracerScript.skillActived, 11);
         if (type == ET.BRACER_GOBLIN) { e.GetDamageNormal(new Damage { damage = 20 }); Assert.Equal(100 - 30 - 20, e.health); }
         if (skill == typeof(SkillWave)) Assert.Equal(100 - 30, e.health); // its four strips hit an enemy once
+        if (type == ET.BRACER_MITHRIL) Until(() => e.health == 100 - 3 * 30, 3); // the meteors, launched at one point, all fly
     }
 
     // 7. Pause, resume, abandon

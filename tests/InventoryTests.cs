@@ -280,6 +280,8 @@ public class InventoryTests : Game
         }
         for (int i = 0; i < 4; i++) Kill(level, i, i < 2 ? OD.ARROW : OD.OTHER, (i < 2 ? arrows : towers).itemType);
         Assert.All(quests.activeQuests, a => Assert.Equal((2, true), (a.quest.progress, a.completed)));
+        Until(() => gui.popUpQuestScript.questName.text != "", 3);   // the pop-up names the first quest done
+        Assert.StartsWith(LanguageManager.Instance.GetTextValue("QUEST_BRACERS"), gui.popUpQuestScript.questName.text);
         Abandon(level);
 
         MainButton(menu, "QuestsButton").onClick.Invoke();
