@@ -137,7 +137,8 @@ public class BattleTests : Game
         Assert.Equal(CS.TENSING, Archer.currentState);
         float aim = reticle.CurrentRectPointer.x;
         for (int i = 1; i <= 10; i++) { Host.Touch(Middle + new Vector2(30 * i, 0), TouchPhase.Moved); Host.Step(); }
-        Assert.True(image.enabled && reticle.CurrentRectPointer.x > aim);
+        Assert.True(image.enabled);
+        Assert.InRange(reticle.CurrentRectPointer.x - aim, 150f, 600f);   // the aim follows the finger's 300 px about as far
         Until(() => Archer.currentState == CS.SHOT_PREPARED, 2);
         Arrow arrow = Held();
         Host.Touch(Middle, TouchPhase.Ended);
