@@ -155,6 +155,10 @@ public class ChestPanel : MonoBehaviour
 
 	private Tweener shakeTween;
 
+	private Sequence videoScaleX;
+
+	private Sequence videoScaleY;
+
 	private bool skipAvailable = true;
 
 	private WaitForSeconds skipTime;
@@ -487,8 +491,9 @@ public class ChestPanel : MonoBehaviour
 		tweenersMovement.Add(questionCard.transform.DOScaleX(0f, 0.25f).SetDelay(0.5f).SetEase(Ease.InFlash)
 			.OnComplete(UpdateItem));
 		// For level chest gold after the tutorial, the flip ends in the gold video offer instead
-		// of FinishItem. The back button appears at once so the player can leave without watching.
-		if (GameManager.instance.tutorialDone && type.Equals(GachaManager.CHEST_TYPES.LEVEL_CHEST) && showGold)
+		// of FinishItem; the gems stage that follows ends in FinishItem. The back button appears at
+		// once so the player can leave without watching.
+		if (GameManager.instance.tutorialDone && type.Equals(GachaManager.CHEST_TYPES.LEVEL_CHEST) && showGold && !showGems)
 		{
 			tweenersMovement.Add(questionCard.transform.DOScaleX(100f, 0.5f).SetDelay(0.75f).SetEase(Ease.OutExpo)
 				.OnComplete(ActivateVideoButton));
@@ -610,9 +615,10 @@ public class ChestPanel : MonoBehaviour
 			PrepareCard(GachaManager.instance.currentRewards[item]);
 			return;
 		}
-		// A multiplier other than NO_MULTIPLY only exists after the gold video succeeded. In that
-		// case gold is shown again with the boosted amount instead of moving on to gems, even
-		// though showGems is already true.
+		// A multiplier other than NO_MULTIPLY is drawn when the gold video is offered. After the
+		// video succeeded, gold is shown again with the boosted amount instead of moving on to
+		// gems, even though showGems is already true; the multiplier is then cleared, so the next
+		// stage reveals the gems.
 		if (!showGems || !goldMultiplier.Equals(GOLD_REWARDS.NO_MULTIPLY))
 		{
 			questionCard.sprite = goldSprite;
@@ -634,6 +640,7 @@ public class ChestPanel : MonoBehaviour
 			{
 				cardAmount.text = "x" + GachaManager.instance.goldReward * 4;
 			}
+			goldMultiplier = GOLD_REWARDS.NO_MULTIPLY;
 			showGems = true;
 		}
 		else if (GachaManager.instance.gemsReward > 0)
@@ -775,10 +782,16 @@ public class ChestPanel : MonoBehaviour
 		upText.gameObject.SetActive(AdsManager.isAdAvai());
 		videoButton.onClick.RemoveAllListeners();
 		videoButton.transform.localScale = new Vector3(1.65f, 1.35f, 1f);
-		DOTween.Sequence().Append(videoButton.transform.DOScaleX(1.8f, 0.5f).SetDelay(0.25f).SetLoops(3, LoopType.Yoyo)).SetLoops(-1, LoopType.Yoyo)
-			.Play();
-		DOTween.Sequence().Append(videoButton.transform.DOScaleY(1.5f, 0.5f).SetDelay(0.25f).SetLoops(3, LoopType.Yoyo)).SetLoops(-1, LoopType.Yoyo)
-			.Play();
+		// The pulses of the previous offer are killed, so they do not pile up on the button.
+		if (videoScaleX != null)
+		{
+			videoScaleX.Kill();
+			videoScaleY.Kill();
+		}
+		videoScaleX = DOTween.Sequence().Append(videoButton.transform.DOScaleX(1.8f, 0.5f).SetDelay(0.25f).SetLoops(3, LoopType.Yoyo)).SetLoops(-1, LoopType.Yoyo);
+		videoScaleX.Play();
+		videoScaleY = DOTween.Sequence().Append(videoButton.transform.DOScaleY(1.5f, 0.5f).SetDelay(0.25f).SetLoops(3, LoopType.Yoyo)).SetLoops(-1, LoopType.Yoyo);
+		videoScaleY.Play();
 		if (GameManager.instance.tutorialDone && type.Equals(GachaManager.CHEST_TYPES.LEVEL_CHEST))
 		{
 			// Cumulative draw: at or below doubleProb gives X2, up to doubleProb + tripleProb

@@ -588,6 +588,11 @@ public class GUIManager : MonoBehaviour
 
             AdsManager.instance.RequestReward(AD_TYPES.CONTINUE_LEVEL);
 
+            // A second press restarts the timeout; the first one must not be left running.
+            if (timeoutRoutine != null)
+            {
+                StopCoroutine(timeoutRoutine);
+            }
             timeoutRoutine = StartCoroutine(WaitForTimeout());
         });
 

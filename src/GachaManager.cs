@@ -519,9 +519,11 @@ public class GachaManager : MonoBehaviour {
 					int amountRewarded = amountPerSlot + Random.Range(-variationLimit,variationLimit+1);
 					totalAmount -= amountRewarded;
 					// The last slot takes whatever remains, so the slot amounts add up to the
-					// table total. A slot that overdraws the total gives back the excess at once.
+					// table total. A slot that overdraws the total gives back the excess at once,
+					// and the total left is then zero.
 					if(totalAmount<0 || i==amount-1){
 						amountRewarded+= totalAmount;
+						totalAmount = 0;
 					}
 					itemReward.amount = amountRewarded;
 					currentRewards.Add(itemReward);
@@ -539,6 +541,7 @@ public class GachaManager : MonoBehaviour {
 					totalAmount -= amountRewarded;
 					if(totalAmount<0 || i==amount-1){
 						amountRewarded+= totalAmount;
+						totalAmount = 0;
 					}
 					itemReward.amount = amountRewarded;
 					currentRewards.Add(itemReward);
@@ -556,6 +559,7 @@ public class GachaManager : MonoBehaviour {
 					totalAmount -= amountRewarded;
 					if(totalAmount<0 || i==amount-1){
 						amountRewarded+= totalAmount;
+						totalAmount = 0;
 					}
 					itemReward.amount = amountRewarded;
 					// Each slot is equally likely to be a bow or a bracer, which is why both lists

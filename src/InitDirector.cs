@@ -85,6 +85,7 @@ public class InitDirector : MonoBehaviour {
                 if (touch.phase.Equals(TouchPhase.Began)) {
                     touched = true;
                     StartGame();
+                    break;
                 }
             }
         }

@@ -28,9 +28,10 @@ public class LightAnimation : MonoBehaviour
         var wait = new WaitForEndOfFrame();
 
         float prog = 0;
+        // Each Play fades in from black again.
+        currentTime = 0;
         while (prog < 1)
         {
-            // currentTime is kept across Play calls. Reset only clears the colour.
             currentTime += Time.deltaTime;
             prog = currentTime / timeColor;
             // With timeColor 1, after 0.5 s the tint is half of maxColor. The last frame can push

@@ -47,7 +47,8 @@ public class LoadingScreenInit : MonoBehaviour {
             yield return aux;
         }
 
-        AsyncOperation async = SceneManager.LoadSceneAsync(sceneToLoad);
+        // Before the tutorial is done, the first tutorial battle is what is loaded.
+        AsyncOperation async = SceneManager.LoadSceneAsync(GameManager.instance.tutorialDone ? sceneToLoad : "2_Level");
         // Activation is held back so the loader can pause before switching; with it off, progress
         // stops at 0.9 and isDone stays false.
         async.allowSceneActivation = false;
@@ -73,8 +74,8 @@ public class LoadingScreenInit : MonoBehaviour {
         }
         else
         {
-            // Tutorial path: the held async load is never activated; mission settings for the
-            // first battle are written and level "2_Level" is loaded synchronously instead.
+            // Tutorial path: mission settings for the first battle are written, then the held
+            // load of level "2_Level" is activated.
             PersistentDataObject.instance.SetString(STRING_PARAMS.screenNext, SCREENS.batalla.ToString());
             AnalyticsManager.instance.ScreenChange();
             PersistentDataObject.instance.SetString(STRING_PARAMS.commonScreen, SCREENS.batalla.ToString());
@@ -118,7 +119,7 @@ public class LoadingScreenInit : MonoBehaviour {
             // Each mission start gets a fresh GUID so analytics events can be grouped per run.
             PersistentDataObject.instance.SetString(STRING_PARAMS.missionID, System.Guid.NewGuid().ToString());
             AnalyticsManager.instance.MissionStarted();
-            SceneManager.LoadScene("2_Level");
+            async.allowSceneActivation = true;
             // The tutorial check is always true in this branch; the FTUE step is only logged while
             // ftueDone is still false.
             if (!GameManager.instance.tutorialDone && !GameManager.instance.ftueDone) { PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.TerminaCarga_1); AnalyticsManager.instance.FtueStepEvent(); }

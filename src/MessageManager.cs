@@ -162,8 +162,7 @@ public class MessageManager : MonoBehaviour
                 skullshotMsg.ChangeMessage(type, skullShot, 0.3f, 1f, 1.2f);
                 break;
             case MESSAGE_TYPE.DAMAGE:
-                // No damage number is shown once the player is dead, but damageMsg keeps its last
-                // value and is still awaited below.
+                // No damage number is shown once the player is dead, so none is awaited below.
                 if (!LevelSettings.instance.characterController.IsDead())
                 {
 
@@ -194,7 +193,10 @@ public class MessageManager : MonoBehaviour
         }
         else if (type.Equals(MESSAGE_TYPE.DAMAGE))
         {
-            StartCoroutine(WaitForMessageTextEnd(damageMsg, callback));
+            if (!LevelSettings.instance.characterController.IsDead())
+            {
+                StartCoroutine(WaitForMessageTextEnd(damageMsg, callback));
+            }
         }
         else
         {

@@ -45,10 +45,10 @@ public class Quest : MonoBehaviour {
 
 		Utils.Log ("ADD_PROGRESSION");
 		progress += amount;
-		// Clamps progress to the target and marks completion. CompleteQuest runs again on every
-		// later call once the target is reached.
-		if (questProgression [UserManager.instance.level].target <= progress) {
-			progress = questProgression [UserManager.instance.level].target;
+		// Clamps progress to the target stored at start and marks completion. CompleteQuest runs
+		// again on every later call once the target is reached.
+		if (target <= progress) {
+			progress = target;
 			completed = true;
 			QuestManager.instance.CompleteQuest (this);
 		}

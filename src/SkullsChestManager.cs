@@ -224,6 +224,10 @@ public class SkullsChestManager : MonoBehaviour {
 
 		skullChestImage.sprite = skullChestOn;
 		
+		// A pulse from an earlier call is killed first, so LockSkullChest can stop the only one.
+		if (scaleTween != null) {
+			scaleTween.Kill();
+		}
 		scaleTween = DOTween.Sequence();
 		// Three yoyo scales to 1.05 (out, back, out), each after a 1s delay, repeated forever
 		// until LockSkullChest kills it.

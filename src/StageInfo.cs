@@ -71,7 +71,7 @@ public class StageInfo : MonoBehaviour
         // Building material starts at zero each stage, so the first construction phase holds only
         // what wave 0 pays out.
         UserManager.instance.SetEctoplasm(0);
-        PersistentDataObject.instance.SetInt(INT_PARAMS.missionTotalWaves, 3);
+        PersistentDataObject.instance.SetInt(INT_PARAMS.missionTotalWaves, waves.Length);
         StartPhase(PHASE.CONSTRUCTION);
     }
 
@@ -369,7 +369,8 @@ public class StageInfo : MonoBehaviour
                         TutorialManager.instance.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.STEP7))
                         {    
                             StopCoroutine(checkLauncherRoutine);
-                            tutorialWaveTime = waveEnemies[i].time;
+                            // LaunchEnemy moved the launched enemy from waveEnemies to the end of activeEnemies.
+                            tutorialWaveTime = activeEnemies[activeEnemies.Count - 1].time;
                             // Forces the for loop to exit after the pause.
                             i = waveEnemies.Count;
                         }

@@ -119,6 +119,7 @@ public class TutorialManager : MonoBehaviour
     public static TutorialManager instance;
     
     private Coroutine deactivateBracerRoutine;
+    private Coroutine activateHandRoutine;
     private int deviceType;
 
     private void Awake()
@@ -259,7 +260,7 @@ public class TutorialManager : MonoBehaviour
 
     public void ActivateHand(float time = 0f)
     {
-        StartCoroutine(ActivateHandDelayed(time));
+        activateHandRoutine = StartCoroutine(ActivateHandDelayed(time));
     }
 
     IEnumerator ActivateHandDelayed(float time)
@@ -291,6 +292,11 @@ public class TutorialManager : MonoBehaviour
 
     public void DeactivateHand()
     {
+        // A delayed activation still pending from an earlier step must not show the hand again.
+        if (activateHandRoutine != null)
+        {
+            StopCoroutine(activateHandRoutine);
+        }
         hand.SetActive(false);
         tutorialCamera.SetActive(false);
     }

@@ -94,6 +94,15 @@ public class AdsTests : Game
     }
 
     [Fact]
+    public void ContinuePressedTwiceLeavesNoTimeoutToEndTheGameLater()
+    {
+        LevelSettings level = LostLevel();
+        level.guiManager.continueButton.onClick.Invoke();
+        level.guiManager.continueButton.onClick.Invoke();   // a second tap while the video loads
+        Assert.False(Host.RunUntil(() => level.guiManager.gameOver.activeSelf, 13f));
+    }
+
+    [Fact]
     public void FailedContinueVideoEndsInGameOver()
     {
         LevelSettings level = LostLevel();

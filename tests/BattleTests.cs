@@ -494,8 +494,10 @@ public class BattleTests : Game
         Is(TS.STEP4);
         Host.Step();
         Is(TS.STEP5);
+        Host.Run(2f);   // the hand is due 3 s into STEP5
         Kill(Enemy(0)); // its kill moves on to STEP6, the next frame's input to STEP7
         Reach(TS.STEP7, 2);
+        Assert.False(Host.RunUntil(() => tutorial.hand.activeSelf, 2f));   // STEP7 shows it after its own 3 s
         EnemyController frozen = Enemy(1);
         Until(() => frozen.currentState == ES.STOP, 15);
         Assert.InRange(frozen.transform.position.z, 20f, 22f);

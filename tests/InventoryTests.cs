@@ -251,6 +251,23 @@ public class InventoryTests : Game
         Assert.Equal(kind == CT.WOODEN_CHEST, menu.rateUsPanel.activeSelf);   // the first map chest asks for a rating
     }
 
+    [Fact]
+    public void AChestWithManySlotsSplitsEachTotalExactlyWithNoSlotBelowZero()
+    {
+        GUIManagerMenu menu = Menu();
+        ElementsStore store = ElementsStore.instance;
+        store.arrows = store.arrows.Take(1).Concat(Enumerable.Repeat(store.arrows[2], 30)).ToArray();   // thirty open arrows
+        GachaManager.instance.woodenChestRewards = new GachaManager.RewardTable { amount = new[] { 150 }, slots = new[] { new GachaManager.SlotsRange { min = 30, max = 30 } } };
+        for (int seed = 0; seed < 30; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            menu.OpenChestPanel(CT.WOODEN_CHEST, true);
+            List<int> amounts = GachaManager.instance.currentRewards.Select(r => r.amount).ToList();
+            Assert.True(amounts.Sum() == 150 && amounts.Min() >= 0, "seed " + seed + ": " + string.Join(" ", amounts));
+            menu.CloseChestPanel();
+        }
+    }
+
     // 5. Quests
     [Fact]
     public void QuestsProgressInALevelPayWhenClaimedAndTheirChestStartsASixHourWait()
@@ -372,6 +389,17 @@ public class InventoryTests : Game
         GUIManagerMenu menu = Menu();
         OpenInventory(menu).backButton.onClick.Invoke();   // the map shows again
         Assert.Equal((37, "37/50", false), (SkullsChestManager.instance.skullsGained, SkullsChestManager.instance.skullInfo.text, SkullsChestManager.instance.isCompleted));
+    }
+
+    [Fact]
+    public void ASkullChestFullWhenTheMapShowsStopsPulsingOnceOpened()
+    {
+        PlayerPrefsX.SetInt("SKULLS_GAINED", 50);
+        GUIManagerMenu menu = Menu();
+        SkullsChestManager skulls = SkullsChestManager.instance;
+        skulls.skullChestButton.onClick.Invoke();
+        menu.CloseChestPanel();
+        Assert.False(Host.RunUntil(() => skulls.skullChestButton.transform.localScale != Vector3.one, 3f));
     }
 
     /// <summary>Puts the machine's clock in the whole-hour zone where it is now that hour of the day; null puts it back.</summary>
