@@ -81,7 +81,8 @@ public class ArrowMultiple : Arrow
 
     /// <summary>
     /// The object is not disabled at once. Disabling it would stop the pending DelayThrowAction
-    /// coroutines, so the mesh is hidden instead.
+    /// coroutines, so the mesh is hidden instead, and the arrow goes back to the pool only once
+    /// it is disabled.
     /// </summary>
     protected override void DeactiveArrow()
     {
@@ -89,7 +90,6 @@ public class ArrowMultiple : Arrow
         StopCoroutine(deactiveArrowCoroutine);
 
         ResetArrow();
-        LevelSettings.instance.characterController.arrowPools[poolIndex].Release(this);
         gameObject.transform.parent = LevelSettings.instance.characterController.arrowParent;
 
         StartCoroutine(WaitForDeactivate());
@@ -97,13 +97,14 @@ public class ArrowMultiple : Arrow
 
     /// <summary>
     /// Waits 2 s, longer than any secondary delay, then restores the mesh so the next use from the
-    /// pool is visible.
+    /// pool is visible, and releases the arrow to the pool.
     /// </summary>
     IEnumerator WaitForDeactivate()
     {
         meshRenderer.enabled = false;
         yield return new WaitForSeconds(2);
         meshRenderer.enabled = true;
+        LevelSettings.instance.characterController.arrowPools[poolIndex].Release(this);
         gameObject.SetActive(false);
     }
 }

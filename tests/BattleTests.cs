@@ -28,7 +28,7 @@ public class BattleTests : Game
     static void Reach(TS step, float seconds) { Until(() => TutorialManager.instance.currentStep == step, seconds); }
     static string Reason() { return PersistentDataObject.instance.GetString(STRING_PARAMS.terminationReason); }
     static void Build(GameObject panel) { panel.GetComponent<BaseElementPanel>().buttons[0].onClick.Invoke(); }
-    static Arrow Held() { return Archer.arrowParent.GetComponentsInChildren<Arrow>().Single(a => !a.IsFlying()); }
+    static Arrow Held() { return Archer.arrowParent.GetComponentsInChildren<Arrow>().Single(a => !a.IsFlying() && a.transform.localPosition == Vector3.zero); }
 
     static void Touch(Vector3 world) { Vector3 v = LevelSettings.instance.gameCamera.WorldToViewportPoint(world); Host.Touch(new Vector2(v.x * 1920, v.y * 1080), TouchPhase.Began); Host.Step(); }
 
@@ -282,6 +282,18 @@ public class BattleTests : Game
         Host.Run(0.5f);
         Assert.Equal(100 - 22 - 2, e[2].health); // a tenth each second
         Assert.Equal(ES.STUN, e[3].currentState);
+    }
+
+    [Fact]
+    public void AMultipleArrowTakenAgainSoonAfterItLandsStaysShownOnTheBow()
+    {
+        EnemyController e = Standing(Squire)[0];
+        e.health = 1000;
+        UserManager.instance.selectedArrows[3].amount = 10;
+        for (int i = 0; i <= Archer.poolSize; i++) Hit(3, Part(e, "body"));
+        Arrow held = Held();
+        Host.Run(2.5f);
+        Assert.True(held.gameObject.activeSelf && held.GetComponentInChildren<MeshRenderer>().enabled);
     }
 
     // 5. Thrown objects
