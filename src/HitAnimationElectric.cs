@@ -6,6 +6,7 @@ public class HitAnimationElectric : HitAnimation {
 	void Awake () 
 	{
 		useGUILayout = false;
+		meshRend = GetComponent<MeshRenderer> ();
 	}
 	
 	public override void Init()
@@ -62,8 +63,6 @@ public class HitAnimationElectric : HitAnimation {
 	protected override IEnumerator ChangeUV()
 	{
 		Vector2[] newUV = new Vector2[4];
-		
-		indexUV = 0;
 		
 		for (int i = 0; i < 4; i++)
 			newUV[i] = uvs[indexUV, i];

@@ -296,6 +296,18 @@ public class BattleTests : Game
         Assert.True(held.gameObject.activeSelf && held.GetComponentInChildren<MeshRenderer>().enabled);
     }
 
+    [Fact]
+    public void TheElectricHitEffectPlaysItsSevenFramesThenHides()
+    {
+        MeshRenderer shown = Make<MeshFilter>("Hit").gameObject.AddComponent<MeshRenderer>();
+        HitAnimationElectric hit = shown.gameObject.AddComponent<HitAnimationElectric>();
+        hit.Init();
+        hit.Play();
+        Host.Run(8 * hit.speed);
+        Assert.False(shown.enabled);
+        Assert.Equal(new Vector2(0.5f, 0f), shown.GetComponent<MeshFilter>().mesh.uv[0]); // the last frame's
+    }
+
     // 5. Thrown objects
     [Theory]
     [InlineData(true)]
