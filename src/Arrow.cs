@@ -334,7 +334,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
         enemyHit = null;
 
         // Cover is checked before the hit layers and Untagged last. A collider that matches none
-        // of these leaves the arrow flying.
+        // of these leaves the arrow flying, and does not explode it.
         if(other.CompareTag("Cover"))
         {
             PlayImpact();
@@ -406,9 +406,9 @@ public class Arrow : MonoBehaviour, IPooleableObject
             DeactiveArrow();
         }
 
-        // Runs after any branch, or none. The arrow is not moved by DeactiveArrow, so the blast is
-        // centred where it hit.
-        if(type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE) || type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE_MULTIPLE))
+        // Runs after a branch that stopped the arrow, not when it flies on. The arrow is not moved
+        // by DeactiveArrow, so the blast is centred where it hit.
+        if(!flying && (type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE) || type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE_MULTIPLE)))
         {
             ExplodeArrow(2f);
         }

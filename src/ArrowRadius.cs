@@ -7,7 +7,7 @@ public class ArrowRadius : Arrow
 	protected override void OnTriggerEnter(Collider other)
 	{
 		base.OnTriggerEnter(other);
-		// Every trigger contact also causes an explosion over effectiveRadius.
-		ExplodeArrow(effectiveRadius);
+		// Every trigger contact that stops the arrow also causes an explosion over effectiveRadius.
+		if (!flying) ExplodeArrow(effectiveRadius);
 	}
 }

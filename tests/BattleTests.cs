@@ -285,6 +285,18 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void ExplosiveAndRadiusArrowsFlyingThroughATriggerTheyDoNotStopAtDoNotExplode()
+    {
+        EnemyController e = Standing(Squire)[0];
+        Transform waypoint = LevelSettings.instance.stageInfo.paths[0].wayPointsInit[1];
+        e.transform.position = waypoint.position + Vector3.right * 1.2f;
+        Held().type = ET.ARROW_EXPLOSIVE;
+        Hit(0, waypoint.position);
+        Hit(2, waypoint.position); // ice, radius 1
+        Assert.Equal(100, e.health);
+    }
+
+    [Fact]
     public void AMultipleArrowTakenAgainSoonAfterItLandsStaysShownOnTheBow()
     {
         EnemyController e = Standing(Squire)[0];
