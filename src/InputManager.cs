@@ -421,9 +421,12 @@ public class InputManager : MonoBehaviour
         deltaRotY *= Time.deltaTime * sensivityRotateY;
 
         // Horizontal finger motion (deltaRotX) drives yaw (Euler Y) and vertical motion drives
-        // pitch (Euler X). Euler values read back from the transform are in 0..360, so clamping
-        // near a 0 degree initial rotation can snap negative angles to the upper bound.
-        newEA = new Vector3(modelTransform.localEulerAngles.x + deltaRotY, modelTransform.localEulerAngles.y + deltaRotX, moveBowDelimeter.getInitRotation().z);
+        // pitch (Euler X). Euler values read back from the transform are in 0..360, so each is
+        // taken as the angle nearest the initial rotation before clamping around it.
+        newEA = new Vector3(
+            moveBowDelimeter.getInitRotation().x + Mathf.DeltaAngle(moveBowDelimeter.getInitRotation().x, modelTransform.localEulerAngles.x) + deltaRotY,
+            moveBowDelimeter.getInitRotation().y + Mathf.DeltaAngle(moveBowDelimeter.getInitRotation().y, modelTransform.localEulerAngles.y) + deltaRotX,
+            moveBowDelimeter.getInitRotation().z);
         newEA.x = Mathf.Clamp(
             newEA.x,
             moveBowDelimeter.getInitRotation().x + moveBowDelimeter.minRotateX,

@@ -161,6 +161,18 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void DragLeftTurnsTheBowLeft()
+    {
+        Level(Knight);
+        Battle();
+        Transform model = Archer.transform.Find("Model");
+        Host.Touch(Middle, TouchPhase.Began);
+        Host.Step();
+        for (int i = 1; i <= 10; i++) { Host.Touch(Middle - new Vector2(30 * i, 0), TouchPhase.Moved); Host.Step(); }
+        Assert.InRange(Mathf.DeltaAngle(0, model.localEulerAngles.y), -10f, -0.1f);
+    }
+
+    [Fact]
     public void ALandedArrowGoesBackToItsOwnSlotsPoolWhateverSlotIsPickedNow()
     {
         Level(Knight);

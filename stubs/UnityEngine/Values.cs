@@ -172,6 +172,8 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        // The shortest turn from current to target, in -180..180 degrees.
+        public static float DeltaAngle(float current, float target) { float d = ((target - current) % 360f + 360f) % 360f; return d > 180f ? d - 360f : d; }
         // Halves round to the even neighbour, as Unity's do.
         public static int RoundToInt(float f) => (int)Math.Round(f);
     }
