@@ -109,8 +109,10 @@ public class CharacterController : MonoBehaviour
         GameManager.OnUnPause += PrepareCharacter;
         GameManager.OnUpdate += DoUpdate;
 
-        // Equipment and arrows are read from UserManager selections here, so UserManager.instance
-        // and LevelSettings.instance must already exist when this object is enabled.
+        // Equipment and arrows are read from UserManager selections here, on the first enable only
+        // (a later one keeps them), so UserManager.instance and LevelSettings.instance must
+        // already exist when this object is first enabled.
+        if (bow != null) return;
         StartBow();
         StartBracer();
         StartArrows();

@@ -173,6 +173,15 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void TheArcherDisabledAndEnabledAgainKeepsOneBowOneBracerAndAPoolPerSlot()
+    {
+        Level(Knight);
+        Archer.gameObject.SetActive(false);
+        Archer.gameObject.SetActive(true);
+        Assert.Equal((1, 1, UserManager.instance.selectedArrows.Count), (Archer.bowParent.childCount, Archer.bracerParent.childCount, Archer.arrowPools.Count));
+    }
+
+    [Fact]
     public void ALandedArrowGoesBackToItsOwnSlotsPoolWhateverSlotIsPickedNow()
     {
         Level(Knight);
