@@ -152,9 +152,10 @@ public class Arrow : MonoBehaviour, IPooleableObject
     {
         if (body != null)
         {
-            // VelocityChange ignores mass and is applied once per frame. With general 0.1 and shot
-            // 0.05, each frame lowers vertical velocity by 0.15.
-            body.AddForce(new Vector3(0, -offsetY_general - offsetY_shot, 0), ForceMode.VelocityChange);
+            // VelocityChange ignores mass. The offsets are the drop of one frame at the game's 60 fps,
+            // scaled to this frame's length: with general 0.1 and shot 0.05, vertical velocity drops
+            // by 0.15 each 60th of a second at any frame rate.
+            body.AddForce(new Vector3(0, -offsetY_general - offsetY_shot, 0) * (Time.deltaTime * 60f), ForceMode.VelocityChange);
         }
     }
 

@@ -173,6 +173,24 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void AnArrowDropsAsFastAtThirtyFramesASecondAsAtSixty()
+    {
+        Level(Knight);
+        Battle();
+        float[] fall = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            Arrow arrow = Held();
+            Shoot();
+            float from = arrow.body.velocity.y;
+            Host.Run(0.2f, 1f / (60 - 30 * i));
+            fall[i] = from - arrow.body.velocity.y;
+            Until(() => Archer.currentState == CS.IDLE_TENSE, 3);
+        }
+        Assert.Equal(fall[0], fall[1], 3);
+    }
+
+    [Fact]
     public void TheArcherDisabledAndEnabledAgainKeepsOneBowOneBracerAndAPoolPerSlot()
     {
         Level(Knight);
