@@ -334,7 +334,8 @@ public class InputManager : MonoBehaviour
     }
     private bool CheckTouchEnded(Touch t = new Touch())
     {
-        if (t.phase.Equals(TouchPhase.Ended))
+        // A touch the system cancels ends as a lifted one, so its fingers are freed.
+        if (t.phase.Equals(TouchPhase.Ended) || t.phase.Equals(TouchPhase.Canceled))
         {
             return true;
         }
@@ -459,7 +460,7 @@ public class InputManager : MonoBehaviour
         touchRay = LevelSettings.instance.gameCamera.ScreenPointToRay(touchPos);
         touchHits = Physics.RaycastAll(touchRay);
 
-        Debug.DrawLine(touchRay.origin, touchRay.direction, Color.green, 1000);
+        Debug.DrawRay(touchRay.origin, touchRay.direction, Color.green, 1000);
 
         if (stageInfo.IsAction())
             LevelSettings.instance.guiManager.ResetPanels();
