@@ -9,8 +9,8 @@ namespace FenvotiaPool
         void DestroyObject();
     }
 
-    /// <summary>Keeps released objects and hands them out again, longest idle first (a released object may still be
-    /// finishing, see ArrowMultiple); new ones come from template.Generate().</summary>
+    /// <summary>Keeps released objects and hands them out again, longest idle first; new ones come from
+    /// template.Generate().</summary>
     public class Pool<T> where T : IPooleableObject
     {
         readonly T template;
