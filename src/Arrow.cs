@@ -152,9 +152,10 @@ public class Arrow : MonoBehaviour, IPooleableObject
     {
         if (body != null)
         {
-            // VelocityChange ignores mass and is applied once per frame. With general 0.1 and shot
-            // 0.05, each frame lowers vertical velocity by 0.15.
-            body.AddForce(new Vector3(0, -offsetY_general - offsetY_shot, 0), ForceMode.VelocityChange);
+            // VelocityChange ignores mass. The offsets are the drop of one frame at the game's 60 fps,
+            // scaled to this frame's length: with general 0.1 and shot 0.05, vertical velocity drops
+            // by 0.15 each 60th of a second at any frame rate.
+            body.AddForce(new Vector3(0, -offsetY_general - offsetY_shot, 0) * (Time.deltaTime * 60f), ForceMode.VelocityChange);
         }
     }
 
@@ -334,7 +335,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
         enemyHit = null;
 
         // Cover is checked before the hit layers and Untagged last. A collider that matches none
-        // of these leaves the arrow flying.
+        // of these leaves the arrow flying, and does not explode it.
         if(other.CompareTag("Cover"))
         {
             PlayImpact();
@@ -406,9 +407,9 @@ public class Arrow : MonoBehaviour, IPooleableObject
             DeactiveArrow();
         }
 
-        // Runs after any branch, or none. The arrow is not moved by DeactiveArrow, so the blast is
-        // centred where it hit.
-        if(type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE) || type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE_MULTIPLE))
+        // Runs after a branch that stopped the arrow, not when it flies on. The arrow is not moved
+        // by DeactiveArrow, so the blast is centred where it hit.
+        if(!flying && (type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE) || type.Equals(ELEMENT_TYPE.ARROW_EXPLOSIVE_MULTIPLE)))
         {
             ExplodeArrow(2f);
         }

@@ -28,7 +28,7 @@ public class BattleTests : Game
     static void Reach(TS step, float seconds) { Until(() => TutorialManager.instance.currentStep == step, seconds); }
     static string Reason() { return PersistentDataObject.instance.GetString(STRING_PARAMS.terminationReason); }
     static void Build(GameObject panel) { panel.GetComponent<BaseElementPanel>().buttons[0].onClick.Invoke(); }
-    static Arrow Held() { return Archer.arrowParent.GetComponentsInChildren<Arrow>().Single(a => !a.IsFlying()); }
+    static Arrow Held() { return Archer.arrowParent.GetComponentsInChildren<Arrow>().Single(a => !a.IsFlying() && a.transform.localPosition == Vector3.zero); }
 
     static void Touch(Vector3 world) { Vector3 v = LevelSettings.instance.gameCamera.WorldToViewportPoint(world); Host.Touch(new Vector2(v.x * 1920, v.y * 1080), TouchPhase.Began); Host.Step(); }
 
@@ -161,6 +161,45 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void DragLeftTurnsTheBowLeft()
+    {
+        Level(Knight);
+        Battle();
+        Transform model = Archer.transform.Find("Model");
+        Host.Touch(Middle, TouchPhase.Began);
+        Host.Step();
+        for (int i = 1; i <= 10; i++) { Host.Touch(Middle - new Vector2(30 * i, 0), TouchPhase.Moved); Host.Step(); }
+        Assert.InRange(Mathf.DeltaAngle(0, model.localEulerAngles.y), -10f, -0.1f);
+    }
+
+    [Fact]
+    public void AnArrowDropsAsFastAtThirtyFramesASecondAsAtSixty()
+    {
+        Level(Knight);
+        Battle();
+        float[] fall = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            Arrow arrow = Held();
+            Shoot();
+            float from = arrow.body.velocity.y;
+            Host.Run(0.2f, 1f / (60 - 30 * i));
+            fall[i] = from - arrow.body.velocity.y;
+            Until(() => Archer.currentState == CS.IDLE_TENSE, 3);
+        }
+        Assert.Equal(fall[0], fall[1], 3);
+    }
+
+    [Fact]
+    public void TheArcherDisabledAndEnabledAgainKeepsOneBowOneBracerAndAPoolPerSlot()
+    {
+        Level(Knight);
+        Archer.gameObject.SetActive(false);
+        Archer.gameObject.SetActive(true);
+        Assert.Equal((1, 1, UserManager.instance.selectedArrows.Count), (Archer.bowParent.childCount, Archer.bracerParent.childCount, Archer.arrowPools.Count));
+    }
+
+    [Fact]
     public void ALandedArrowGoesBackToItsOwnSlotsPoolWhateverSlotIsPickedNow()
     {
         Level(Knight);
@@ -282,6 +321,42 @@ public class BattleTests : Game
         Host.Run(0.5f);
         Assert.Equal(100 - 22 - 2, e[2].health); // a tenth each second
         Assert.Equal(ES.STUN, e[3].currentState);
+    }
+
+    [Fact]
+    public void ExplosiveAndRadiusArrowsFlyingThroughATriggerTheyDoNotStopAtDoNotExplode()
+    {
+        EnemyController e = Standing(Squire)[0];
+        Transform waypoint = LevelSettings.instance.stageInfo.paths[0].wayPointsInit[1];
+        e.transform.position = waypoint.position + Vector3.right * 1.2f;
+        Held().type = ET.ARROW_EXPLOSIVE;
+        Hit(0, waypoint.position);
+        Hit(2, waypoint.position); // ice, radius 1
+        Assert.Equal(100, e.health);
+    }
+
+    [Fact]
+    public void AMultipleArrowTakenAgainSoonAfterItLandsStaysShownOnTheBow()
+    {
+        EnemyController e = Standing(Squire)[0];
+        e.health = 1000;
+        UserManager.instance.selectedArrows[3].amount = 10;
+        for (int i = 0; i <= Archer.poolSize; i++) Hit(3, Part(e, "body"));
+        Arrow held = Held();
+        Host.Run(2.5f);
+        Assert.True(held.gameObject.activeSelf && held.GetComponentInChildren<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void TheElectricHitEffectPlaysItsSevenFramesThenHides()
+    {
+        MeshRenderer shown = Make<MeshFilter>("Hit").gameObject.AddComponent<MeshRenderer>();
+        HitAnimationElectric hit = shown.gameObject.AddComponent<HitAnimationElectric>();
+        hit.Init();
+        hit.Play();
+        Host.Run(8 * hit.speed);
+        Assert.False(shown.enabled);
+        Assert.Equal(new Vector2(0.5f, 0f), shown.GetComponent<MeshFilter>().mesh.uv[0]); // the last frame's
     }
 
     // 5. Thrown objects
