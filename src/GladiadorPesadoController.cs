@@ -110,7 +110,7 @@ public class GladiadorPesadoController : EnemyController
         Utils.Log("Get Damage Critical Visor");
         if (!IsDead())
         {
-            if (visorScript != null && !d.damageType.Equals(sensibleToDamage))
+            if (visorScript != null && HasVisor() && !d.damageType.Equals(sensibleToDamage))
             {
                 if (HasVisor())
                 {

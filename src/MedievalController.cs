@@ -122,7 +122,7 @@ public class MedievalController : EnemyController
         Utils.Log("Get Damage Critical Visor");
         if (!IsDead())
         {
-            if (visorScript != null && !d.damageType.Equals(sensibleToDamage))
+            if (visorScript != null && HasVisor() && !d.damageType.Equals(sensibleToDamage))
             {
                 if (HasVisor())
                 {

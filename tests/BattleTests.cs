@@ -262,6 +262,16 @@ public class BattleTests : Game
     }
 
     [Fact]
+    public void AVisorWithNoHealthLeftLetsCriticalHitsThrough()
+    {
+        EnemyController[] e = Standing(ET.ENEMY_GLADIADOR_PESADO, Knight);
+        ((GladiadorPesadoController)e[0]).visorHealth = ((MedievalController)e[1]).visorHealth = 0;
+        Hit(0, Part(e[0], "head"));
+        Hit(0, Part(e[1], "head"));
+        Assert.Equal((100 - 33, 100 - 33), (e[0].health, e[1].health));
+    }
+
+    [Fact]
     public void IceRadiusPoisonMultipleStunExplosiveAndHereticFire()
     {
         EnemyController[] e = Standing(Squire, Squire, Squire, Squire, Squire, ET.ENEMY_HEREJE, Squire);
