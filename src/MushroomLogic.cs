@@ -125,7 +125,7 @@ public class MushroomLogic : MonoBehaviour {
         // the fade-out is triggered inside Attack.
         if(readyAttack && enemyDetected)
         {
-            if(currentAttack < totalAttacks)
+            if(currentAttack < totalAttacks && IsThereSomeEnemyToAttack())
             {
                 StartCoroutine(Attack());           
                 currentAttack++;

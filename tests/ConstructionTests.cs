@@ -235,6 +235,23 @@ public class ConstructionTests : Game
         Assert.True(spots[2].gameObject.activeSelf);
     }
 
+    /// <summary>The enemy it listed destroyed (as a lost wave's are) before its last attack: that attack waits for the next enemy, then it goes.</summary>
+    [Fact]
+    public void MushroomKeepsItsLastAttackWhenTheEnemyItListedIsDestroyed()
+    {
+        Level(Scenes.Wave(30, 3, ELEMENT_TYPE.ENEMY_MEDIEVAL, ELEMENT_TYPE.ENEMY_MEDIEVAL));
+        ElementsStore.instance.GetElement(ELEMENT_TYPE.STRATEGIC_MUSHROOM).GetComponent<MushroomLogic>().totalAttacks = 1;
+        WaitForStartBattle();
+        StrategicObject item = Build<StrategicObject>(spots[2], ELEMENT_TYPE.STRATEGIC_MUSHROOM);
+        MushroomLogic mushroom = item.GetComponent<MushroomLogic>();
+        gui.startBattleButton.onClick.Invoke();
+
+        Assert.True(Host.RunUntil(() => mushroom.enemyDetected, 5));
+        Assert.True(mushroom.readyAttack);
+        Object.Destroy(mushroom.enemies[0].gameObject);
+        Assert.True(Host.RunUntil(() => item == null, 8));
+    }
+
     /// <summary>
     /// An arrow flying into the barrel's listener sets it off: the enemy near it takes the blast, the one farther back
     /// does not. (The listener is made larger than the barrel's touch detector, which arrows would stop at first.)
