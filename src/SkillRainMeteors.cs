@@ -41,7 +41,10 @@ public class SkillRainMeteors : SkillRain {
 		base.End ();
 		launch = false;
 
-		StartCoroutine (WaitTillAllInactive ());
+		if (gameObject.activeInHierarchy)
+			StartCoroutine (WaitTillAllInactive ());
+		else if (meteorRoot)
+			ResetPositionAndSetActive ();
 	}
 
 	/// <summary>
@@ -101,7 +104,8 @@ public class SkillRainMeteors : SkillRain {
 	}
 
 	/// <summary>
-	/// Disabling the component also starts the cleanup coroutine through End.
+	/// Disabling the component also ends the skill; no coroutine can start then, so End returns
+	/// the meteors at once.
 	/// </summary>
 	private void OnDisable() {
 		End ();

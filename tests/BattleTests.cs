@@ -401,6 +401,35 @@ public class BattleTests : Game
         if (type == ET.BRACER_MITHRIL) Until(() => e.health == 100 - 3 * 30, 3); // the meteors, launched at one point, all fly
     }
 
+    [Fact]
+    public void AMeteorRainCutShortByItsBracerTurnedOffLeavesEveryMeteorForTheNext()
+    {
+        Managers();
+        Bracer b = ElementsStore.instance.GetElement(ET.BRACER_MITHRIL).GetComponent<Bracer>();
+        UserManager.instance.SetSelectedBracer(UserManager.instance.bracers.IndexOf(b));
+        b.reloadTimeSkill = 1;
+        SkillRain r = b.GetComponent<SkillRain>();
+        r.numElements = 3; r.timeBetweenElements = 0.2f; r.maxRandomRadius = 0; r.damagePerElement = new Damage { damage = 10 };
+        Prefab(Squire).healthLevel[0] = 100;
+        Prefab(Squire).speedMoving = 20;
+        Prefab(Squire).sensibleToDamage = DT.FIRE;
+        LevelSettings level = Level(Squire);
+        for (int i = 0; i < 4; i++) Exit(i, ES.STOP);
+        Battle();
+        EnemyController e = Enemy();
+        Until(() => e.currentState == ES.STOP, 5);
+        foreach (WayPointLogic p in level.stageInfo.GetComponentsInChildren<WayPointLogic>()) p.transform.position = e.transform.position;
+        Until(() => Gui.skillImage.fillAmount >= 1f, 3);
+        Gui.bracerButton.onClick.Invoke(); // the first meteor falls
+        Archer.bracerScript.gameObject.SetActive(false);
+        Archer.bracerScript.gameObject.SetActive(true);
+        Host.Run(1f);
+        int health = e.health;
+        Until(() => Gui.skillImage.fillAmount >= 1f, 3);
+        Gui.bracerButton.onClick.Invoke();
+        Until(() => e.health == health - 3 * 10, 3);
+    }
+
     // 7. Pause, resume, abandon
     [Fact]
     public void PauseStopsTimeResumeRestartsMenuLeaves()
