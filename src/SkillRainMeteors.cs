@@ -82,6 +82,7 @@ public class SkillRainMeteors : SkillRain {
 			rigidBody.velocity = Vector3.zero;
 			rigidBody.angularVelocity = Vector3.zero;
 		}
+		SetMeteorsActive (false);
 	}
 
 	/// <summary>
