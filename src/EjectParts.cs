@@ -124,6 +124,8 @@ public class EjectParts : MonoBehaviour
     private IEnumerator DesactiveThis(float t)
     {        
         yield return new WaitForSeconds(t);
+        // One frame more, so the parts' timers of the same length have all run first.
+        yield return null;
         gameObject.SetActive(false);
     }
 
