@@ -140,8 +140,8 @@ public class BulletColliderManager : MonoBehaviour {
 
 		LayerMask hittableLayersMask = 12; 
 		RaycastHit rayCastHit;
-		Vector3 endPoint = Vector3.zero;
-		if (Physics.Raycast (transform.position, Vector3.down, out rayCastHit, (float)(1 << (int)hittableLayersMask))) {
+		Vector3 endPoint = transform.position;
+		if (Physics.Raycast (transform.position, Vector3.down, out rayCastHit, float.PositiveInfinity, 1 << (int)hittableLayersMask)) {
 			endPoint = rayCastHit.point;
 		}
 		LevelSettings.instance.fxManager.PlayOneShot (fxType, endPoint);
