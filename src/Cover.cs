@@ -78,6 +78,8 @@ public class Cover : MonoBehaviour
 
     public void Attacked(Damage damage)
     {
+        // Already broken: the destroy is on its way.
+        if (health <= 0) return;
         health -= damage.damage;
         if (health <= 0)
         {
