@@ -132,9 +132,8 @@ public class GaloController : EnemyController
 
     public override void PrepareToThrowAttack()
     {
-        // The int overload of Random.Range excludes its upper bound, so this always yields 1 and
-        // the delay is always one second.
-        float delay = UnityEngine.Random.Range(1, 2);
+        // A random delay of one to two seconds.
+        float delay = UnityEngine.Random.Range(1f, 2f);
         StartCoroutine(WaitToThrowAttack(delay));
     }
 

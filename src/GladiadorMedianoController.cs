@@ -120,8 +120,8 @@ public class GladiadorMedianoController : EnemyController
 
     public override void PrepareToThrowAttack()
     {
-        // The int overload excludes 2, so the delay is always exactly one second.
-        float delay = UnityEngine.Random.Range(1, 2);
+        // A random delay of one to two seconds.
+        float delay = UnityEngine.Random.Range(1f, 2f);
         StartCoroutine(WaitToThrowAttack(delay));
     }
 
