@@ -76,6 +76,7 @@ public class SkillRainThunderbolts : SkillRain {
 		base.End ();
 		LevelSettings.instance.characterController.DeactivateParticles ();
 		launch = false;
+		CancelInvoke ("PlayThunderLoopSound");
 		SoundManager.instance.StopChannel (skillSoundChannel);
 		SoundManager.instance.StopChannel (skillSoundChannelSecond);
 	}
