@@ -53,9 +53,11 @@ public class TowerAttackFire : TowerAttack {
 	/// Saves where the target was so a ball already thrown still has somewhere to land.
 	/// </summary>
 	protected override void RemoveEnemy (EnemyController deadEnemy) {
-		enemyToShot = null;
-		if(canRotate)
-			towerFireAnimation.Stop();
+		if (deadEnemy == attackedEnemy) {
+			enemyToShot = null;
+			if(canRotate)
+				towerFireAnimation.Stop();
+		}
 		if (attackedEnemy != null) {
 			lastPositionOfEnemyOutOfRange = attackedEnemy.transform.position;
 			base.RemoveEnemy (deadEnemy);
