@@ -418,7 +418,7 @@ public class EnemyController : MonoBehaviour
             // the enemy is poisoned does not trigger the hit state.
             if (d.damageType.Equals(Damage.DAMAGE_TYPE.POISON))
             {
-                GetPoisoned(d, type);
+                GetPoisoned(d, deadType);
                 ChangeState(ENEMY_STATE.HIT);
             }
             else if (d.damageType.Equals(Damage.DAMAGE_TYPE.ICE))
