@@ -12,7 +12,7 @@ public class FXSettings : MonoBehaviour, IPooleableObject
         //GENERATE
         var obj = Instantiate(this.gameObject, new Vector3(999999f, 999999f, 999999f), Quaternion.identity, LevelSettings.instance.fxManager.transform);
         obj.SetActive(false);
-        return obj.GetComponent<FXSettings>() as IPooleableObject;
+        return obj.GetComponent<FXSettings>();
     }
 
     public void DestroyObject()

@@ -25,14 +25,14 @@ public class LevelSettings : MonoBehaviour {
 		if (instance == null) {
 			instance = this;
 			if (GameManager.instance.tutorialDone) {
-				stageInfo = ((GameObject)Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].stageInfo)).GetComponent<StageInfo> ();
-				scenario = (GameObject)Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].scenario);
-				baseElements = (GameObject)Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].baseElements);
+				stageInfo = Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].stageInfo).GetComponent<StageInfo> ();
+				scenario = Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].scenario);
+				baseElements = Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].baseElements);
 				characterPos = Instantiate (LevelManager.instance.levels [LevelManager.instance.levelSelected].characterPosition).GetComponent<CharacterPosition> ();
 			} else {
-				stageInfo = ((GameObject)Instantiate (TutorialManager.instance.tutorial.stageInfo)).GetComponent<StageInfo> ();
-				scenario = (GameObject)Instantiate (TutorialManager.instance.tutorial.scenario);
-				baseElements = (GameObject)Instantiate (TutorialManager.instance.tutorial.baseElements);
+				stageInfo = Instantiate (TutorialManager.instance.tutorial.stageInfo).GetComponent<StageInfo> ();
+				scenario = Instantiate (TutorialManager.instance.tutorial.scenario);
+				baseElements = Instantiate (TutorialManager.instance.tutorial.baseElements);
 				characterPos = Instantiate (TutorialManager.instance.tutorial.characterPosition).GetComponent<CharacterPosition> ();
 			}
 			// This must run after characterPos is instantiated, because it reads its anchor
