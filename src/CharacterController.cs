@@ -469,9 +469,7 @@ public class CharacterController : MonoBehaviour
 
         position.y = LevelSettings.instance.guiManager.referenceResolution.y - position.y;
         position.z = 30f;
-        Vector3 d = LevelSettings.instance.gameCamera.ScreenToWorldPoint(position);
-
-        positionThrowArrow = d;
+        positionThrowArrow = LevelSettings.instance.gameCamera.ScreenToWorldPoint(position);
 
         // The shot is counted even when no arrow is visible, but the throw only happens if one is.
         if (activeArrow.activeSelf)
@@ -545,9 +543,7 @@ public class CharacterController : MonoBehaviour
         {
             Utils.Log("Use Bracer Skill");
 
-            bool activeSkill = bracerScript.ActiveSkills();
-
-            if (activeSkill)
+            if (bracerScript.ActiveSkills())
             {
                 SoundManager.instance.PlayClip(bracerSound, false);
                 PersistentDataObject.instance.SetInt(INT_PARAMS.missionBracer, ++bracerUses);

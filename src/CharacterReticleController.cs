@@ -75,8 +75,7 @@ public class CharacterReticleController : MonoBehaviour
         float pixelRatioW = canvasRect.sizeDelta.x / referenceResolution.x;
         float pixelRatioH = canvasRect.sizeDelta.y / referenceResolution.y;
 
-        Vector2 imageSizeV = new Vector2(sizeTemp.x * pixelRatioW, sizeTemp.y * pixelRatioH);
-        image.rectTransform.sizeDelta = imageSizeV;
+        image.rectTransform.sizeDelta = new Vector2(sizeTemp.x * pixelRatioW, sizeTemp.y * pixelRatioH);
 
         Vector2 newPos = new Vector2(referenceResolution.x * offsetPointer.x, referenceResolution.y * offsetPointer.y);
 

@@ -35,8 +35,7 @@ public class FXManager : MonoBehaviour
 
     FXSettings GetFX(FX_TYPE type, Vector3 pos)
     {
-        FXSettings fxParticles = fxDictionary[type].Take(true);
-        return fxParticles;
+        return fxDictionary[type].Take(true);
     }
 
     public void PlayOneShot(FX_TYPE type, Vector3 pos)

@@ -182,10 +182,9 @@ public class InputManager : MonoBehaviour
                                 OnSecondTouchDown(t);
 
                                 // FTUE analytics
-                                FTUE_STEP_NAME currentStep = PersistentDataObject.instance.GetFtueStep();
                                 // Analytics advances only from these two exact first-session
                                 // steps, so each report fires once per step.
-                                if (currentStep.Equals(FTUE_STEP_NAME.ApareceGo_1))
+                                if (PersistentDataObject.instance.GetFtueStep().Equals(FTUE_STEP_NAME.ApareceGo_1))
                                 {
                                     PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.PulsaCargarFlecha);
                                     AnalyticsManager.instance.FtueStepEvent(false, false, false);
