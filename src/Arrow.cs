@@ -14,7 +14,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
     protected float offsetY_general;
     protected float offsetY_shot;
 
-    WaitForEndOfFrame t;
+    WaitForEndOfFrame waitForEndOfFrame;
     protected bool flying = false;
 
     [SerializeField]
@@ -75,7 +75,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
         soundManager = SoundManager.instance;
         trailRenderer = transform.Find("TrailRenderer").GetComponent<TrailRenderer>();
         impactPos = transform.Find("ImpactPos");
-        t = new WaitForEndOfFrame();
+        waitForEndOfFrame = new WaitForEndOfFrame();
     }
 
     protected virtual void Start()
@@ -143,7 +143,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
                 UpdateDirection();
             }
 
-            yield return t;
+            yield return waitForEndOfFrame;
         }
 
     }
@@ -320,15 +320,15 @@ public class Arrow : MonoBehaviour, IPooleableObject
         Utils.Log("He Chocado con: " + other.name);
 
         // Works on a copy, so the serialized damage is never changed by the bonuses.
-        Damage d = new Damage(this.damage);
+        Damage hitDamage = new Damage(this.damage);
         // The bow bonus is a percentage. Damage 100 with damageImprove 20 gives 120.
-        d.damage += Mathf.RoundToInt(damage.damage * (LevelSettings.instance.characterController.bowScript.damageImprove * 0.01f));
+        hitDamage.damage += Mathf.RoundToInt(damage.damage * (LevelSettings.instance.characterController.bowScript.damageImprove * 0.01f));
         
         if(LevelSettings.instance.characterController.HasElvenBracer() && LevelSettings.instance.characterController.bracerScript.skillActived)
         {
             // The bracer bonus compounds on the value that already includes the bow bonus: 120
             // plus 10% gives 132.
-            d.damage += Mathf.RoundToInt(d.damage * (LevelSettings.instance.characterController.bracerScript.skillImproveArrowDamage.percentage * 0.01f));
+            hitDamage.damage += Mathf.RoundToInt(hitDamage.damage * (LevelSettings.instance.characterController.bracerScript.skillImproveArrowDamage.percentage * 0.01f));
         }
 
         // Cleared first so ExplodeArrow only skips an enemy hit on this contact.
@@ -352,7 +352,7 @@ public class Arrow : MonoBehaviour, IPooleableObject
             if (enemyHit != null)
             {
                 Utils.ShakeCamera(0.5f, 100, 90, 0.1f);
-                enemyHit.GetDamageShield(d, type);
+                enemyHit.GetDamageShield(hitDamage, type);
             }
             DeactiveArrow();
         }
@@ -363,19 +363,19 @@ public class Arrow : MonoBehaviour, IPooleableObject
 
             PlayImpact();
 
-            Damage _d = new Damage(d);
+            Damage criticalDamage = new Damage(hitDamage);
             // Critical hits deal 1.5 times damage, so 132 becomes 198.
-            _d.damage = Mathf.RoundToInt(_d.damage * 1.5f);
+            criticalDamage.damage = Mathf.RoundToInt(criticalDamage.damage * 1.5f);
 
             enemyHit = other.transform.root.GetComponent<EnemyController>();
             if (enemyHit != null) 
             {
-                enemyHit.GetDamageCritical(_d, type);
+                enemyHit.GetDamageCritical(criticalDamage, type);
                 LevelSettings.instance.fxManager.PlayOneShot(FX_TYPE.SKULLSHOT, transform.position);
                 LevelSettings.instance.messageManager.ShowMessage(MESSAGE_TYPE.SKULLSHOT, null, transform.position + Vector3.up * 1.75f);
                 Utils.ShakeCamera(1, 150, 90, 0.25f);
                 // Explosive damage skips the critical sound.
-                if (!_d.damageType.Equals(Damage.DAMAGE_TYPE.EXPLOSIVE)) soundManager.PlayClip(criticImpactSound);
+                if (!criticalDamage.damageType.Equals(Damage.DAMAGE_TYPE.EXPLOSIVE)) soundManager.PlayClip(criticImpactSound);
             }
             DeactiveArrow();
         }
@@ -389,13 +389,13 @@ public class Arrow : MonoBehaviour, IPooleableObject
             enemyHit = other.transform.root.GetComponent<EnemyController>();
             if (enemyHit != null)
             {
-                if (!d.damageType.Equals(Damage.DAMAGE_TYPE.EXPLOSIVE))
+                if (!hitDamage.damageType.Equals(Damage.DAMAGE_TYPE.EXPLOSIVE))
                 {
                     if (enemyHit.HasCloth()) soundManager.PlayClip(clothImpactSound);
                     else soundManager.PlayClip(metalImpactSound);
                 }
                 Utils.ShakeCamera(0.5f, 100, 90, 0.1f);
-                enemyHit.GetDamageNormal(d, type);
+                enemyHit.GetDamageNormal(hitDamage, type);
             }
             DeactiveArrow();
         }
@@ -424,19 +424,19 @@ public class Arrow : MonoBehaviour, IPooleableObject
 
         // An enemy with several colliders in range shares one root EnemyController. The list makes
         // sure it is damaged only once.
-        EnemyController donor = null;
+        EnemyController enemyInRange = null;
 
-        foreach (var obj in objectsInRange)
+        foreach (var colliderInRange in objectsInRange)
         {
-            donor = obj.transform.root.GetComponent<EnemyController>();
+            enemyInRange = colliderInRange.transform.root.GetComponent<EnemyController>();
 
             // The enemy struck directly is excluded. Other enemies take the base damage, without
             // the bow or bracer bonus.
-            if(donor != null && donor != enemyHit && !hittedEnemies.Contains(donor))
+            if(enemyInRange != null && enemyInRange != enemyHit && !hittedEnemies.Contains(enemyInRange))
             {
                 Utils.Log("Enemy Hitted By Arrow Radius");
-                hittedEnemies.Add(donor);
-                donor.GetDamageNormal(damage, type);
+                hittedEnemies.Add(enemyInRange);
+                enemyInRange.GetDamageNormal(damage, type);
             }
         }
 

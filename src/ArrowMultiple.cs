@@ -33,10 +33,10 @@ public class ArrowMultiple : Arrow
     private void CreateArrowPool()
     {
         // The pool template is a disabled instance under arrowParent.
-        var obj = Instantiate(arrow.gameObject, LevelSettings.instance.characterController.arrowParent);
-        var arrowMultiple = obj.GetComponent<ArrowMultipleSecondary>();
-        arrowMultiple.gameObject.SetActive(false);
-        multipleArrows = new FenvotiaPool.Pool<ArrowMultipleSecondary>(arrowMultiple);
+        var templateObject = Instantiate(arrow.gameObject, LevelSettings.instance.characterController.arrowParent);
+        var template = templateObject.GetComponent<ArrowMultipleSecondary>();
+        template.gameObject.SetActive(false);
+        multipleArrows = new FenvotiaPool.Pool<ArrowMultipleSecondary>(template);
         multipleArrows.SetSize(multiplePoolSize);
     }
 

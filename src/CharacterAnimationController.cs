@@ -129,19 +129,19 @@ public class CharacterAnimationController : MonoBehaviour {
         }
     }
 
-    void LaunchAnimation(string an, float fadeLength = 0.3f, float speed = 1f) {
+    void LaunchAnimation(string clipName, float fadeLength = 0.3f, float speed = 1f) {
         if (characterAnim != null) {
             // Speed is set before CrossFade; an unknown clip name makes the indexer return null
             // and throw.
-            characterAnim[an].speed = speed;
-            characterAnim.CrossFade(an, fadeLength);
+            characterAnim[clipName].speed = speed;
+            characterAnim.CrossFade(clipName, fadeLength);
         }
     }
 
-    void LaunchBowAnimation(string an, float fadeLength = 0.3f, float speed = 1f) {
+    void LaunchBowAnimation(string clipName, float fadeLength = 0.3f, float speed = 1f) {
         if (bowAnim != null) {
-            bowAnim[an].speed = speed;
-            bowAnim.CrossFade(an, fadeLength);
+            bowAnim[clipName].speed = speed;
+            bowAnim.CrossFade(clipName, fadeLength);
         }
     }
 

@@ -223,18 +223,18 @@ public class CharacterController : MonoBehaviour
         ChangeArrow(0);
     }
 
-    public void SetBracer(Bracer b)
+    public void SetBracer(Bracer bracerPrefab)
     {
         // Instantiates a copy of the given bracer prefab under bracerParent. The prefab itself is
         // not used in play.
-        bracer = Instantiate(b.gameObject, bracerParent);
+        bracer = Instantiate(bracerPrefab.gameObject, bracerParent);
         bracerScript = bracer.GetComponent<Bracer>();
     }
 
-    public void SetBow(Bow b)
+    public void SetBow(Bow bowPrefab)
     {
 
-        bow = Instantiate(b.gameObject, bowParent);
+        bow = Instantiate(bowPrefab.gameObject, bowParent);
 
         bowScript = bow.GetComponent<Bow>();
         // The animation controller drives the bow's own Animation component.
@@ -404,11 +404,11 @@ public class CharacterController : MonoBehaviour
     {
         Utils.Log("CreateArrowPool");
 
-        GameObject o = Instantiate(arrow.gameObject, arrowParent);
-        Arrow a = o.GetComponent<Arrow>();
-        o.SetActive(false);
+        GameObject templateObject = Instantiate(arrow.gameObject, arrowParent);
+        Arrow template = templateObject.GetComponent<Arrow>();
+        templateObject.SetActive(false);
 
-        arrowPools.Add(new Pool<Arrow>(a));
+        arrowPools.Add(new Pool<Arrow>(template));
         arrowPools[arrowPools.Count - 1].SetSize(poolSize);
     }
 
@@ -434,15 +434,15 @@ public class CharacterController : MonoBehaviour
     public void CreateArrow()
     {
         Utils.Log("CreateArrow1");
-        Arrow a = arrowPools[arrowIndex].Take(true);
-        a.poolIndex = arrowIndex;
+        Arrow arrow = arrowPools[arrowIndex].Take(true);
+        arrow.poolIndex = arrowIndex;
 
-        a.transform.parent = arrowParent;
-        a.transform.localPosition = Vector3.zero;
+        arrow.transform.parent = arrowParent;
+        arrow.transform.localPosition = Vector3.zero;
         // Rotated 180 degrees about Y relative to arrowParent.
-        a.transform.localEulerAngles = new Vector3(0, 180, 0);
-        arrowScript = a.GetComponent<Arrow>();
-        activeArrow = a.gameObject;
+        arrow.transform.localEulerAngles = new Vector3(0, 180, 0);
+        arrowScript = arrow.GetComponent<Arrow>();
+        activeArrow = arrow.gameObject;
 
         Utils.Log("CreateArrow2");
         Utils.Log("ArrowIndex: " + arrowIndex);

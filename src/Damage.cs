@@ -25,8 +25,8 @@ public class Damage {
 		damageType = d.damageType;
 	}
 
-	public void SetBonusForBow(int n) {
-		bonusForBow = n;
+	public void SetBonusForBow(int bonus) {
+		bonusForBow = bonus;
 	}
 
 	/// <summary>

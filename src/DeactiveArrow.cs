@@ -9,7 +9,7 @@ public class DeactiveArrow : MonoBehaviour
 {
     public float time = 4f;
     GameObject particleSyst;
-    WaitForSeconds t;
+    WaitForSeconds destroyDelay;
 
     void Awake()
     {
@@ -19,7 +19,7 @@ public class DeactiveArrow : MonoBehaviour
     void Start()
     {
         // Built in Start, so changing time later has no effect on this instance.
-        t = new WaitForSeconds(time);
+        destroyDelay = new WaitForSeconds(time);
 
         if (transform.Find("Particles") != null)
         {
@@ -54,7 +54,7 @@ public class DeactiveArrow : MonoBehaviour
     IEnumerator DestroyThis()
     {
         // The delay lets any remaining effects finish before the object is destroyed.
-        yield return t;
+        yield return destroyDelay;
         Destroy(gameObject);
     }
 }

@@ -10,9 +10,9 @@ public class FXSettings : MonoBehaviour, IPooleableObject
     public IPooleableObject Generate()
     {
         //GENERATE
-        var obj = Instantiate(this.gameObject, new Vector3(999999f, 999999f, 999999f), Quaternion.identity, LevelSettings.instance.fxManager.transform);
-        obj.SetActive(false);
-        return obj.GetComponent<FXSettings>();
+        var fxObject = Instantiate(this.gameObject, new Vector3(999999f, 999999f, 999999f), Quaternion.identity, LevelSettings.instance.fxManager.transform);
+        fxObject.SetActive(false);
+        return fxObject.GetComponent<FXSettings>();
     }
 
     public void DestroyObject()

@@ -80,11 +80,11 @@ public class HitAnimation : MonoBehaviour {
 	/// frame 4 the renderer is hidden, so the effect takes about 4 × speed seconds.
 	/// </summary>
 	protected virtual IEnumerator ChangeUV(){
-		Vector2[] vertices = new Vector2[4];
+		Vector2[] newUV = new Vector2[4];
 		for(int i=0;i<4;i++){
-			vertices[i] = uvs[indexUV,i];
+			newUV[i] = uvs[indexUV,i];
 		}
-		hitMesh.uv = vertices;
+		hitMesh.uv = newUV;
 		indexUV ++;
 		yield return new WaitForSeconds (speed);
 		if(indexUV<4){

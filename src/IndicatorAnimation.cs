@@ -33,13 +33,13 @@ public class IndicatorAnimation : MonoBehaviour
         uvs[1, 3] = new Vector2(0, 0);
 
         indexUV = 0;
-        Vector2[] textur = new Vector2[4];
+        Vector2[] newUV = new Vector2[4];
 
         for (int i = 0; i < 4; i++)
         {
-            textur[i] = uvs[indexUV, i];
+            newUV[i] = uvs[indexUV, i];
         }
-        indicatorMesh.uv = textur;
+        indicatorMesh.uv = newUV;
 
         StartCoroutine(ChangeUV());
     }
@@ -55,13 +55,13 @@ public class IndicatorAnimation : MonoBehaviour
             // Switches between layout 0 and 1; speed is the seconds each layout stays, so 0.025
             // means 40 swaps a second.
             indexUV = (indexUV + 1) % 2;
-            Vector2[] textur = new Vector2[4];
+            Vector2[] newUV = new Vector2[4];
 
             for (int i = 0; i < 4; i++)
             {
-                textur[i] = uvs[indexUV, i];
+                newUV[i] = uvs[indexUV, i];
             }
-            indicatorMesh.uv = textur;
+            indicatorMesh.uv = newUV;
 
             yield return new WaitForSeconds(speed);
         }
