@@ -108,9 +108,9 @@ public class CharacterReticleController : MonoBehaviour
         }
     }
 
-    public void SetVisible(bool v)
+    public void SetVisible(bool visible)
     {
         // The new alpha only applies on the next UpdatePosition.
-        currentAlpha = !v ? 0 : 1;
+        currentAlpha = !visible ? 0 : 1;
     }
 }

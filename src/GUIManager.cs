@@ -305,13 +305,13 @@ public class GUIManager : MonoBehaviour
         }
     }
 
-    public void SelectItem(int index, int newIndex)
+    public void SelectItem(int oldIndex, int newIndex)
     {
-        Utils.Log("Index: " + index + " New Index: " + newIndex);
+        Utils.Log("Index: " + oldIndex + " New Index: " + newIndex);
 
         // The sprite swap shows the selection: the old button takes its disabled sprite and the
         // new one its pressed sprite.
-        items[index].image.sprite       = items[index].spriteState.disabledSprite;
+        items[oldIndex].image.sprite    = items[oldIndex].spriteState.disabledSprite;
         items[newIndex].image.sprite    = items[newIndex].spriteState.pressedSprite;
 
         // Tutorial step 8 only moves on once the player picks any arrow other than the first.
@@ -629,18 +629,18 @@ public class GUIManager : MonoBehaviour
         ActivateGameOverPanel();
     }
 
-    public IEnumerator _WaitForRealSeconds(float aTime) {
+    public IEnumerator _WaitForRealSeconds(float seconds) {
 
-        while (aTime > 0f) {
+        while (seconds > 0f) {
             // Each frame counts at most 0.2 seconds. A 3-second hitch therefore takes only 0.2
             // from the timer, and the wait can run longer in real time than asked.
-            aTime -= Mathf.Clamp(Time.unscaledDeltaTime, 0f, 0.2f);
+            seconds -= Mathf.Clamp(Time.unscaledDeltaTime, 0f, 0.2f);
             yield return null;
         }
     }
 
-    public Coroutine WaitForRealSeconds(float aTime) {
-        return StartCoroutine(_WaitForRealSeconds(aTime));
+    public Coroutine WaitForRealSeconds(float seconds) {
+        return StartCoroutine(_WaitForRealSeconds(seconds));
     }
 
     public void OnVideoSuccess() {
@@ -760,12 +760,12 @@ public class GUIManager : MonoBehaviour
         wavesText.text = wave.ToString() + "/" + totalWaves.ToString();
     }
 
-    public void UpdateArrowAmount(int index, int val) {
-        texts[index].text = "x" + val;
+    public void UpdateArrowAmount(int index, int amount) {
+        texts[index].text = "x" + amount;
 
         // An arrow count of zero or less greys the button out and blocks it. Any positive count
         // restores it.
-        if(val <= 0) {
+        if(amount <= 0) {
             items[index].interactable    = false;
             items[index].image.color     = Color.grey;
         }

@@ -25,9 +25,9 @@ public class InputManager : MonoBehaviour
     private float deltaRotX;
     private float deltaRotY;
 
-    private Vector2 newOP;
-    private Vector3 newLP;
-    private Vector3 newEA;
+    private Vector2 newOffsetPointer;
+    private Vector3 newLocalPosition;
+    private Vector3 newEulerAngles;
 
     public float[] sensivityRange;
     private float sensivityTranslateX;
@@ -399,23 +399,23 @@ public class InputManager : MonoBehaviour
         // The pointer offset is a normalised 0..1 screen fraction; Y is subtracted because touch Y
         // grows upward while this offset is applied the other way. Clamping to 0.05..0.95 keeps
         // the pointer inside the screen margins.
-        newOP = new Vector2(characterController.offsetPointer.x + deltaPosX, characterController.offsetPointer.y - deltaPosY);
-        newOP.x = Mathf.Clamp(newOP.x, 0.05f, 0.95f);
-        newOP.y = Mathf.Clamp(newOP.y, 0.05f, 0.95f);
-        characterController.offsetPointer = newOP;
+        newOffsetPointer = new Vector2(characterController.offsetPointer.x + deltaPosX, characterController.offsetPointer.y - deltaPosY);
+        newOffsetPointer.x = Mathf.Clamp(newOffsetPointer.x, 0.05f, 0.95f);
+        newOffsetPointer.y = Mathf.Clamp(newOffsetPointer.y, 0.05f, 0.95f);
+        characterController.offsetPointer = newOffsetPointer;
 
-        newLP = new Vector3(modelTransform.localPosition.x + deltaPosX, modelTransform.localPosition.y + deltaPosY - sinPoint * 0.2f, moveBowDelimeter.getInitPosition().z);
-        newLP.x = Mathf.Clamp(
-            newLP.x,
+        newLocalPosition = new Vector3(modelTransform.localPosition.x + deltaPosX, modelTransform.localPosition.y + deltaPosY - sinPoint * 0.2f, moveBowDelimeter.getInitPosition().z);
+        newLocalPosition.x = Mathf.Clamp(
+            newLocalPosition.x,
             moveBowDelimeter.getInitPosition().x + moveBowDelimeter.minTranslateX,
             moveBowDelimeter.getInitPosition().x + moveBowDelimeter.maxTranslateX
             );
-        newLP.y = Mathf.Clamp(
-            newLP.y,
+        newLocalPosition.y = Mathf.Clamp(
+            newLocalPosition.y,
             moveBowDelimeter.getInitPosition().y + moveBowDelimeter.minTranlateY,
             moveBowDelimeter.getInitPosition().y + moveBowDelimeter.maxTranslateY
             );
-        modelTransform.localPosition = newLP;
+        modelTransform.localPosition = newLocalPosition;
 
         deltaRotX *= Time.deltaTime * sensivityRotateX;
         deltaRotY *= Time.deltaTime * sensivityRotateY;
@@ -423,21 +423,21 @@ public class InputManager : MonoBehaviour
         // Horizontal finger motion (deltaRotX) drives yaw (Euler Y) and vertical motion drives
         // pitch (Euler X). Euler values read back from the transform are in 0..360, so each is
         // taken as the angle nearest the initial rotation before clamping around it.
-        newEA = new Vector3(
+        newEulerAngles = new Vector3(
             moveBowDelimeter.getInitRotation().x + Mathf.DeltaAngle(moveBowDelimeter.getInitRotation().x, modelTransform.localEulerAngles.x) + deltaRotY,
             moveBowDelimeter.getInitRotation().y + Mathf.DeltaAngle(moveBowDelimeter.getInitRotation().y, modelTransform.localEulerAngles.y) + deltaRotX,
             moveBowDelimeter.getInitRotation().z);
-        newEA.x = Mathf.Clamp(
-            newEA.x,
+        newEulerAngles.x = Mathf.Clamp(
+            newEulerAngles.x,
             moveBowDelimeter.getInitRotation().x + moveBowDelimeter.minRotateX,
             moveBowDelimeter.getInitRotation().x + moveBowDelimeter.maxRotateX
             );
-        newEA.y = Mathf.Clamp(
-            newEA.y,
+        newEulerAngles.y = Mathf.Clamp(
+            newEulerAngles.y,
             moveBowDelimeter.getInitRotation().y + moveBowDelimeter.minRotateY,
             moveBowDelimeter.getInitRotation().y + moveBowDelimeter.maxRotateY
             );
-        modelTransform.localEulerAngles = newEA;
+        modelTransform.localEulerAngles = newEulerAngles;
     }
 
     /// <summary>

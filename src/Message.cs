@@ -33,9 +33,9 @@ public class Message : MonoBehaviour, IPooleableObject
         Destroy(gameObject);
     }
 
-    public void ChangeMessage(MESSAGE_TYPE t, Sprite sprite, float duration = 1f, float delayInScreen = 1f, float scale = 1f, bool ignoreTimescale = false)
+    public void ChangeMessage(MESSAGE_TYPE messageType, Sprite sprite, float duration = 1f, float delayInScreen = 1f, float scale = 1f, bool ignoreTimescale = false)
     {
-        type = t;
+        type = messageType;
         img.enabled = true;
         img.sprite = sprite;
         isShowing = true;

@@ -36,9 +36,9 @@ public class MessageText : MonoBehaviour,IPooleableObject
         Destroy(gameObject);
     }
 
-    public void ChangeMessage(MESSAGE_TYPE t ,int amount, float duration = 1f, float delayInScreen = 1f, bool critical = false, bool ignoreTimescale = false)
+    public void ChangeMessage(MESSAGE_TYPE messageType ,int amount, float duration = 1f, float delayInScreen = 1f, bool critical = false, bool ignoreTimescale = false)
     {
-        type = t;
+        type = messageType;
         GetComponent<Text>().enabled = true;
         txt.text = amount.ToString();
         isShowing = true;
