@@ -121,34 +121,34 @@ public class QuestManager : MonoBehaviour {
             // Assumes the save holds at least three quests; fewer would throw on activeQuests[i].
             for (int i = 0; i < 3; ++i)
             {
-                QuestState aux = new QuestState();
-                aux.completed = questsInfo.activeQuests[i].completed;
-                aux.claimed = questsInfo.activeQuests[i].claimed;
+                QuestState questState = new QuestState();
+                questState.completed = questsInfo.activeQuests[i].completed;
+                questState.claimed = questsInfo.activeQuests[i].claimed;
 
                 // Defaults to prefab 0 when no prefab has the saved type, and the last match wins
                 // if several share a type.
-                int j = 0;
+                int prefabIndex = 0;
                 for (int m = 0; m < quests.Count; ++m)
                 {
                     if (quests[m].questType == questsInfo.activeQuests[i].questType)
                     {
-                        j = m;
+                        prefabIndex = m;
                     }
                 }
 
-                aux.quest = GameObject.Instantiate(quests[j], transform);
-                questMask[j] = 1;
+                questState.quest = GameObject.Instantiate(quests[prefabIndex], transform);
+                questMask[prefabIndex] = 1;
 
                 // The prefab copy is overwritten with the saved values, and StartQuest is not
                 // called, so a restored quest keeps its target and progress.
-                aux.quest.questType = questsInfo.activeQuests[i].questType;
-                aux.quest.rewardType = questsInfo.activeQuests[i].rewardType;
-                aux.quest.itemType = questsInfo.activeQuests[i].itemType;
-                aux.quest.target = questsInfo.activeQuests[i].target;
-                aux.quest.progress = questsInfo.activeQuests[i].progress;
-                aux.quest.rewardAmount = questsInfo.activeQuests[i].rewardAmount;
+                questState.quest.questType = questsInfo.activeQuests[i].questType;
+                questState.quest.rewardType = questsInfo.activeQuests[i].rewardType;
+                questState.quest.itemType = questsInfo.activeQuests[i].itemType;
+                questState.quest.target = questsInfo.activeQuests[i].target;
+                questState.quest.progress = questsInfo.activeQuests[i].progress;
+                questState.quest.rewardAmount = questsInfo.activeQuests[i].rewardAmount;
 
-                activeQuests.Add(aux);
+                activeQuests.Add(questState);
 
                 allQuests.quests.Add(activeQuests[i]);
             }
@@ -201,39 +201,39 @@ public class QuestManager : MonoBehaviour {
     /// </summary>
     public void GenerateNewQuest(int index)
     {
-        int aux = 0;
-        int cnt = 0;
+        int prefabIndex = 0;
+        int tries = 0;
 
         // Rerolls until a free prefab comes up. After 500 tries it accepts the last roll even if
         // taken, so with fewer free prefabs than needed a duplicate can appear instead of an
         // endless loop.
         do
         {
-            ++cnt;
-            aux = UnityEngine.Random.Range(0, quests.Count);
-        } while (questMask[aux] != -1 && cnt < 500);
+            ++tries;
+            prefabIndex = UnityEngine.Random.Range(0, quests.Count);
+        } while (questMask[prefabIndex] != -1 && tries < 500);
 
-        Utils.Log("SELECTED QUEST: " + aux + " COUNTER: " + cnt);
+        Utils.Log("SELECTED QUEST: " + prefabIndex + " COUNTER: " + tries);
 
         if (index >= activeQuests.Count)
         {
 
-            QuestState aux2 = new QuestState();
-            aux2.quest = GameObject.Instantiate(quests[aux], transform);
-            questMask[aux] = 1;
-            aux2.completed = false;
-            aux2.claimed = false;
-            aux2.quest.StartQuest();
+            QuestState questState = new QuestState();
+            questState.quest = GameObject.Instantiate(quests[prefabIndex], transform);
+            questMask[prefabIndex] = 1;
+            questState.completed = false;
+            questState.claimed = false;
+            questState.quest.StartQuest();
 
-            activeQuests.Add(aux2);
+            activeQuests.Add(questState);
         }
         else
         {
             // The old quest's mask slot is freed after the roll, so a swap never picks the same
             // prefab it replaces.
             RemoveQuest(index);
-            activeQuests[index].quest = GameObject.Instantiate(quests[aux], transform);
-            questMask[aux] = 1;
+            activeQuests[index].quest = GameObject.Instantiate(quests[prefabIndex], transform);
+            questMask[prefabIndex] = 1;
             activeQuests[index].completed = false;
             activeQuests[index].claimed = false;
             activeQuests[index].quest.StartQuest();
@@ -347,8 +347,8 @@ public class QuestManager : MonoBehaviour {
             Utils.Log("NextReload: " + nextTimeToReload);
             String body = SmartLocalization.LanguageManager.Instance.GetTextValue("NOTIFICATION_QUESTS").Replace("\\n", "\n");
             // Same six hours as nextTimeToReload, so the reminder fires when the reload is due.
-            TimeSpan aux2 = new System.TimeSpan(6, 0, 0);
-            NotificationManager.SendWithAppIcon(aux2, "Skull Towers", body, Color.white, Assets.SimpleAndroidNotifications.Enums.NotificationIcon.IconBlack, true);
+            TimeSpan notificationTime = new System.TimeSpan(6, 0, 0);
+            NotificationManager.SendWithAppIcon(notificationTime, "Skull Towers", body, Color.white, Assets.SimpleAndroidNotifications.Enums.NotificationIcon.IconBlack, true);
 
 
             GameManager.instance.UpdateQuestsInfo();
