@@ -18,13 +18,13 @@ public class AllQuestsQuest : MonoBehaviour {
 
 	public void StartQuest(){
 		// Chest odds: 10% epic, 20% wooden, 70% free.
-		float probComple = Random.Range (0f, 1f);
+		float chestRoll = Random.Range (0f, 1f);
 		claimed = false;
 
 
-		if (probComple <= 0.1f) {
+		if (chestRoll <= 0.1f) {
 			chestReward = GachaManager.CHEST_TYPES.EPIC_CHEST;
-		} else if (probComple <= 0.3f) {
+		} else if (chestRoll <= 0.3f) {
 			chestReward = GachaManager.CHEST_TYPES.WOODEN_CHEST;
 		} else {
 			chestReward = GachaManager.CHEST_TYPES.FREE_CHEST;
@@ -39,13 +39,13 @@ public class AllQuestsQuest : MonoBehaviour {
 	/// Counts the sub-quests that have been claimed, not those merely completed.
 	/// </summary>
 	public int GetCompletedQuests(){
-		int cant = 0;
+		int claimedCount = 0;
 		for (int i = 0; i < quests.Count; i++) {
 			if (quests [i].claimed) {
-				cant++;
+				claimedCount++;
 			}
 		}
-		return cant;
+		return claimedCount;
 	}
 
 	public void ClaimQuest(){

@@ -11,13 +11,13 @@ public class ChestModel : MonoBehaviour {
     public MeshRenderer[] chains;
 
     /// <summary>
-    /// Assigning .material gives each chain its own material instance built from m.
+    /// Assigning .material gives each chain its own material instance built from material.
     /// </summary>
-    public void UpdateChainsMaterial(Material m)
+    public void UpdateChainsMaterial(Material material)
     {
         for(int i=0;i<chains.Length;++i)
         {
-            chains[i].material = m;
+            chains[i].material = material;
         }
     }
 }

@@ -493,7 +493,7 @@ public class GachaManager : MonoBehaviour {
 	/// zero.
 	/// </summary>
 	private void GenerateItemRewards(RewardTable chestRewards){
-		int amount;
+		int slotCount;
 		// Each slot may vary from its even share by up to a fifth of that share. For example, a
 		// total of 100 over 3 slots gives 33 per slot and a limit of 6, so each slot gets 27 to
 		// 39.
@@ -507,13 +507,13 @@ public class GachaManager : MonoBehaviour {
 			int variationLimit = 0;
 			switch(indexRewardType){
 			case 0:
-				amount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
-				amountPerSlot = (chestRewards.amount[indexRewardType]/amount);
+				slotCount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
+				amountPerSlot = (chestRewards.amount[indexRewardType]/slotCount);
 				variationLimit = amountPerSlot/variationPerc;
-				// The list must hold at least amount elements, because one element is taken per
+				// The list must hold at least slotCount elements, because one element is taken per
 				// slot.
-				List<GameObject> unlockableArrows = ElementsStore.instance.GetUnlockableArrows(amount);
-				for(int i=0;i<amount;i++){
+				List<GameObject> unlockableArrows = ElementsStore.instance.GetUnlockableArrows(slotCount);
+				for(int i=0;i<slotCount;i++){
 					ItemReward itemReward = new ItemReward ();
 					itemReward.element = unlockableArrows[i];
 					int amountRewarded = amountPerSlot + Random.Range(-variationLimit,variationLimit+1);
@@ -521,7 +521,7 @@ public class GachaManager : MonoBehaviour {
 					// The last slot takes whatever remains, so the slot amounts add up to the
 					// table total. A slot that overdraws the total gives back the excess at once,
 					// and the total left is then zero.
-					if(totalAmount<0 || i==amount-1){
+					if(totalAmount<0 || i==slotCount-1){
 						amountRewarded+= totalAmount;
 						totalAmount = 0;
 					}
@@ -530,16 +530,16 @@ public class GachaManager : MonoBehaviour {
 				}
 				break;
 			case 1:
-				amount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
-				amountPerSlot = (chestRewards.amount[indexRewardType]/amount);
+				slotCount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
+				amountPerSlot = (chestRewards.amount[indexRewardType]/slotCount);
 				variationLimit = amountPerSlot/variationPerc;
-				List<GameObject> unlockableTowers = ElementsStore.instance.GetUnlockableTowers(amount);
-				for(int i=0;i<amount;i++){
+				List<GameObject> unlockableTowers = ElementsStore.instance.GetUnlockableTowers(slotCount);
+				for(int i=0;i<slotCount;i++){
 					ItemReward itemReward = new ItemReward ();
 					itemReward.element = unlockableTowers[i];
 					int amountRewarded = amountPerSlot + Random.Range(-variationLimit,variationLimit+1);
 					totalAmount -= amountRewarded;
-					if(totalAmount<0 || i==amount-1){
+					if(totalAmount<0 || i==slotCount-1){
 						amountRewarded+= totalAmount;
 						totalAmount = 0;
 					}
@@ -548,16 +548,16 @@ public class GachaManager : MonoBehaviour {
 				}
 				break;
 			case 2:
-				amount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
-				amountPerSlot = (chestRewards.amount[indexRewardType]/amount);
+				slotCount = Random.Range (chestRewards.slots[indexRewardType].min, chestRewards.slots[indexRewardType].max+1);
+				amountPerSlot = (chestRewards.amount[indexRewardType]/slotCount);
 				variationLimit = amountPerSlot/variationPerc;
-				List<GameObject> unlockableBows = ElementsStore.instance.GetUnlockableBows(amount);
-				List<GameObject> unlockableBracers = ElementsStore.instance.GetUnlockableBracers(amount);
-				for(int i=0;i<amount;i++){
+				List<GameObject> unlockableBows = ElementsStore.instance.GetUnlockableBows(slotCount);
+				List<GameObject> unlockableBracers = ElementsStore.instance.GetUnlockableBracers(slotCount);
+				for(int i=0;i<slotCount;i++){
 					ItemReward itemReward = new ItemReward ();
 					int amountRewarded = amountPerSlot + Random.Range(-variationLimit,variationLimit+1);
 					totalAmount -= amountRewarded;
-					if(totalAmount<0 || i==amount-1){
+					if(totalAmount<0 || i==slotCount-1){
 						amountRewarded+= totalAmount;
 						totalAmount = 0;
 					}

@@ -365,18 +365,18 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    public void UpdateLevel(int l) {
-        level = l;
+    public void UpdateLevel(int newLevel) {
+        level = newLevel;
         PlayerPrefsX.SetInt("LEVEL", level);
     }
 
-    public void UpdateStars(int s) {
-        stars = s;
+    public void UpdateStars(int newStars) {
+        stars = newStars;
         PlayerPrefsX.SetInt("STARS", stars);
     }
 
-    public void UpdateEnergy(int e) {
-        energy = e;
+    public void UpdateEnergy(int newEnergy) {
+        energy = newEnergy;
         PlayerPrefsX.SetInt("ENERGY", energy);
     }
 

@@ -303,14 +303,14 @@ public class LevelManager : MonoBehaviour {
 
 	}
 
-	IEnumerator WaitToChangeScroll(float val){
+	IEnumerator WaitToChangeScroll(float scrollValue){
 		// The scroll value is only applied once the main panel is active again, checking once per
 		// frame.
 		yield return new WaitForSeconds (0.5f);
 		while (!GUIManagerMenu.instance.mainPanel.gameObject.activeSelf) {
 			yield return new WaitForEndOfFrame ();
 		}
-		GUIManagerMenu.instance.scrollbar.value = val;
+		GUIManagerMenu.instance.scrollbar.value = scrollValue;
 		yield break;
 	}
 }

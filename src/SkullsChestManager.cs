@@ -135,32 +135,32 @@ public class SkullsChestManager : MonoBehaviour {
 		
 		while (true) {
 			// The chest is polled once a second. For example, 3h 5m 9s left shows "03:05:09".
-			// ts.Hours drops whole days, so a gap over 24h shows only the remainder.
+			// timeLeft.Hours drops whole days, so a gap over 24h shows only the remainder.
 			if (DateTime.Compare(DateTime.Now, GameManager.instance.nextSkullChestUnlock) < 0) {
-				var ts = GameManager.instance.nextSkullChestUnlock - DateTime.Now;
+				var timeLeft = GameManager.instance.nextSkullChestUnlock - DateTime.Now;
 
 				string hours;
-				if (ts.Hours < 10) {
-					hours = "0" + ts.Hours;
+				if (timeLeft.Hours < 10) {
+					hours = "0" + timeLeft.Hours;
 				}
 				else {
-					hours = ts.Hours.ToString();
+					hours = timeLeft.Hours.ToString();
 				}
 				
 				string minutes;
-				if (ts.Minutes < 10) {
-					minutes = "0" + ts.Minutes;
+				if (timeLeft.Minutes < 10) {
+					minutes = "0" + timeLeft.Minutes;
 				}
 				else {
-					minutes = ts.Minutes.ToString();
+					minutes = timeLeft.Minutes.ToString();
 				}
 				
 				string seconds;
-				if (ts.Seconds < 10) {
-					seconds = "0" + ts.Seconds;
+				if (timeLeft.Seconds < 10) {
+					seconds = "0" + timeLeft.Seconds;
  				}
 				else {
-					seconds = ts.Seconds.ToString();	
+					seconds = timeLeft.Seconds.ToString();	
 				}
 				
 				timeUnlock.text = hours + ":" + minutes + ":" + seconds;

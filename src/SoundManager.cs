@@ -80,10 +80,10 @@ public class SoundManager : MonoBehaviour {
 		gameMusic.volume = newVol;
 	}
 
-	public void SetVolume(AudioClip c, float newVol) {
+	public void SetVolume(AudioClip clip, float newVol) {
 		for (int k=0; k<sources.Length; k++) {
 			AudioSource source = sources[k];
-			if (source.clip == c) {
+			if (source.clip == clip) {
 				oldVolume[k] = newVol;
 				newVolume[k] = newVol;
 				source.volume = newVol;
@@ -91,10 +91,10 @@ public class SoundManager : MonoBehaviour {
 		}
 	}
 
-	public void SetVolume(AudioClip c, float newVol, float time) {
+	public void SetVolume(AudioClip clip, float newVol, float time) {
 		for (int k=0; k<sources.Length; k++) {
 			AudioSource source = sources[k];
-			if (source.clip == c) {
+			if (source.clip == clip) {
 				oldVolume[k] = source.volume;
 				newVolume[k] = newVol;
 				transitionStart[k] = Time.time;
@@ -107,12 +107,12 @@ public class SoundManager : MonoBehaviour {
 	/// The first idle source is claimed. The call returns -1 when sound is muted or all sources are
 	/// busy. Otherwise it returns the channel index, for use with StopChannel.
 	/// </summary>
-	public int PlayClip(AudioClip c, bool loop, float volume) {
+	public int PlayClip(AudioClip clip, bool loop, float volume) {
 		if (GameManager.instance.soundVolume > 0) {
 			for (int i=0 ; i<sources.Length ; i++) {
 				AudioSource source = sources[i];
 				if (!source.isPlaying) {
-					source.clip = c;
+					source.clip = clip;
 					source.loop = loop;
 					source.Play();
 					
@@ -126,20 +126,20 @@ public class SoundManager : MonoBehaviour {
 		return -1;
 	}
 
-	public int PlayClip(AudioClip c, bool loop = false) {
-		return PlayClip(c, loop, 1);
+	public int PlayClip(AudioClip clip, bool loop = false) {
+		return PlayClip(clip, loop, 1);
 	}
 	
 	/// <summary>
 	/// Only channels whose bit is set in mask are tried. For example, mask 6 allows channels 1 and
 	/// 2. The shift wraps above 31 channels.
 	/// </summary>
-	public int PlayClip(AudioClip c, int mask, bool loop) {
+	public int PlayClip(AudioClip clip, int mask, bool loop) {
 		if (GameManager.instance.soundVolume > 0) {
 			for (int i=0 ; i<sources.Length ; i++) {
 				if ((mask & (1 << i)) > 0) {
 					if (!sources[i].isPlaying) {
-						sources[i].clip = c;
+						sources[i].clip = clip;
 						sources[i].loop = loop;
 						sources[i].Play();
 						
@@ -154,33 +154,33 @@ public class SoundManager : MonoBehaviour {
 		return -1;
 	}
 	
-	public IEnumerator PlayClipDelayed(AudioClip c, float delay, bool loop = false, float volume = 1) {
+	public IEnumerator PlayClipDelayed(AudioClip clip, float delay, bool loop = false, float volume = 1) {
 		yield return new WaitForSeconds(delay);
 	    
-		PlayClip(c, loop, volume);
+		PlayClip(clip, loop, volume);
 	}
 
-	public IEnumerator PlayMusicDelayed(AudioClip c, float delay, bool loop = false, float volume = 1) {
+	public IEnumerator PlayMusicDelayed(AudioClip clip, float delay, bool loop = false, float volume = 1) {
 		yield return new WaitForSeconds(delay);
 	    
-		PlayMusic(c, loop, volume);
+		PlayMusic(clip, loop, volume);
 	}
 
-	public void PlayMusic(AudioClip c, bool loop, float volume = 1f) {
+	public void PlayMusic(AudioClip clip, bool loop, float volume = 1f) {
 		// Music is skipped entirely when the music volume setting is 0 or there is no music
 		// source.
 		if (GameManager.instance.musicVolume > 0.0f && gameMusic != null) {
 			gameMusic.Stop();
-			gameMusic.clip = c;
+			gameMusic.clip = clip;
 			gameMusic.loop = loop;
 			gameMusic.volume = volume;
 			gameMusic.Play();
 		}
 	}
 
-	public void PauseClip(AudioClip c) {
+	public void PauseClip(AudioClip clip) {
 		foreach (AudioSource source in sources) {
-			if (source.clip == c && source.isPlaying) {
+			if (source.clip == clip && source.isPlaying) {
 				source.Pause();
 			}
 		}
@@ -198,9 +198,9 @@ public class SoundManager : MonoBehaviour {
 	/// Clearing the clip stops a later SetVolume or PauseClip for this clip from matching the freed
 	/// source.
 	/// </summary>
-	public void StopClip(AudioClip c) {
+	public void StopClip(AudioClip clip) {
 		foreach (AudioSource source in sources) {
-			if (source.clip == c) {
+			if (source.clip == clip) {
 				source.Stop();
 				source.clip = null;
 			}
