@@ -257,8 +257,7 @@ public class GachaManager : MonoBehaviour {
 	/// Moves the item up exactly one level from its current level.
 	/// </summary>
 	public void UpgradeItem(ELEMENT_TYPE type){
-		GameObject element = ElementsStore.instance.GetElement (type);
-		GachaItem elementItem = element.GetComponent<GachaItem> ();
+		GachaItem elementItem = ElementsStore.instance.GetElement (type).GetComponent<GachaItem> ();
 		elementItem.UpgradeItem (elementItem.level+1);
 	}
 	
@@ -586,18 +585,15 @@ public class GachaManager : MonoBehaviour {
 
 		ItemReward itemReward = new ItemReward ();
 		if(randomValue<=chestRewards.extraTowerPerc){
-			GameObject unlockableTower = ElementsStore.instance.GetUnlockableTowers(1)[0];
-			itemReward.element = unlockableTower;
+			itemReward.element = ElementsStore.instance.GetUnlockableTowers(1)[0];
 			itemReward.amount = chestRewards.extraTowerAmount;
 			extraReward = itemReward;
 		}else if(randomValue<=chestRewards.extraBowPerc + chestRewards.extraTowerPerc){
-			GameObject unlockableBow = ElementsStore.instance.GetUnlockableBows(1)[0];
-			itemReward.element = unlockableBow;
+			itemReward.element = ElementsStore.instance.GetUnlockableBows(1)[0];
 			itemReward.amount = chestRewards.extraBowAmount;
 			extraReward = itemReward;
 		}else{
-			GameObject unlockableBracer = ElementsStore.instance.GetUnlockableBracers(1)[0];
-			itemReward.element = unlockableBracer;
+			itemReward.element = ElementsStore.instance.GetUnlockableBracers(1)[0];
 			itemReward.amount = chestRewards.extraBracerAmount;
 			extraReward = itemReward;
 		}

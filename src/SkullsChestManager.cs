@@ -273,7 +273,7 @@ public class SkullsChestManager : MonoBehaviour {
 
 		// This is whole seconds until the unlock and is used as the notification delay. A timeDiff
 		// of 3600 gives a one-hour TimeSpan.
-		var timeDiff = (int) ((TimeSpan) (GameManager.instance.nextSkullChestUnlock - DateTime.Now)).TotalSeconds;
+		var timeDiff = (int) (GameManager.instance.nextSkullChestUnlock - DateTime.Now).TotalSeconds;
 		// The localized text stores line breaks as a literal backslash-n, which is turned into a
 		// real newline here.
 		var skullChestText = LanguageManager.Instance.GetTextValue("NOTIFICATION_SKULL_CHEST").Replace("\\n", "\n");
