@@ -95,7 +95,7 @@ public class Cover : MonoBehaviour
         {
             // This picks the smallest threshold above rate. At 50 of 100 with 3 models, 0.667 wins
             // and the second child shows.
-            float rate = (float)health / (float)healthMax;
+            float rate = health / healthMax;
 
             //GET NEW MODEL
             float min = float.MaxValue;

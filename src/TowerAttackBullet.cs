@@ -28,7 +28,7 @@ public class TowerAttackBullet : TowerAttack {
 	public override void Init () {
 		towerAnim = transform.Find ("Model").GetComponent<Animation> ();
 
-		bulletInstantiated = Instantiate (bulletPrefab) as GameObject;
+		bulletInstantiated = Instantiate (bulletPrefab);
 		bulletInstantiated.SetActive (false);
 		bulletColliderManager = bulletInstantiated.GetComponent<BulletColliderManager> ();
 		// Hands over the same Damage reference the tower holds, not a copy.

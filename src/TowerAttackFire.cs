@@ -31,7 +31,7 @@ public class TowerAttackFire : TowerAttack {
 	}
 
 	public void CreateFireBall () {
-		fireballInstantiated = Instantiate (fireBall, fireBallParent.position, fireBallParent.rotation) as GameObject;
+		fireballInstantiated = Instantiate (fireBall, fireBallParent.position, fireBallParent.rotation);
 		fireballInstantiated.transform.parent = fireBallParent;
 		fireBallMover = fireballInstantiated.GetComponent<ParabolicMove> ();
 		bulletColliderManager = fireballInstantiated.GetComponent<BulletColliderManager> ();

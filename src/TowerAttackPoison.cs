@@ -104,7 +104,7 @@ public class TowerAttackPoison : TowerAttack {
   }
 
   protected void CreateBullet() {
-    instantiatedBullet = Instantiate(bulletPrefab) as GameObject;
+    instantiatedBullet = Instantiate(bulletPrefab);
     instantiatedBullet.SetActive(false);
     bulletParticlesManager = instantiatedBullet.GetComponent<ParticleSystemManager>();
     bulletMover = instantiatedBullet.GetComponent<LinearMove>();
