@@ -177,8 +177,7 @@ public class BarricadeLogic : MonoBehaviour {
         {
             // Random offset within amplitudeShake around the rest position, applied every frame of
             // the shake.
-            Vector3 pos = initPos + (Random.insideUnitSphere * amplitudeShake);
-            this.transform.position = pos;
+            this.transform.position = initPos + (Random.insideUnitSphere * amplitudeShake);
         }
 
         //Limpieaza Null de Enemy controllers

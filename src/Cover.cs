@@ -156,8 +156,7 @@ public class Cover : MonoBehaviour
     {
         if (shaking)
         {
-            Vector3 newPos = initPos + Random.insideUnitSphere * amplitudeShake;
-            transform.position = newPos;
+            transform.position = initPos + Random.insideUnitSphere * amplitudeShake;
         }
     }
 }

@@ -169,11 +169,10 @@ public class EjectParts : MonoBehaviour
     /// </summary>
     private Vector3 CalculateRandomness(Vector3 range)
     {
-        Vector3 to = new Vector3(
+        return new Vector3(
             UnityEngine.Random.Range(-range.x, range.x),
             UnityEngine.Random.Range(-range.y, range.y),
             UnityEngine.Random.Range(-range.z, range.z)
         );
-        return to;
     }
 }

@@ -94,8 +94,7 @@ public class MushroomLogic : MonoBehaviour {
             else
             {
                 // Scale grows linearly. With timeFade 1.5, after 0.75 s the scale is 0.5.
-                Vector3 newScale = new Vector3(currentTimeFade / timeFade, currentTimeFade / timeFade, currentTimeFade / timeFade);
-                transform.localScale = newScale;
+                transform.localScale = new Vector3(currentTimeFade / timeFade, currentTimeFade / timeFade, currentTimeFade / timeFade);
             }
 
         }
@@ -113,8 +112,7 @@ public class MushroomLogic : MonoBehaviour {
             }
             else
             {
-                Vector3 newScale = new Vector3(1f - (currentTimeFade / timeFade), 1f - (currentTimeFade / timeFade), 1f - (currentTimeFade / timeFade));
-                transform.localScale = newScale;
+                transform.localScale = new Vector3(1f - (currentTimeFade / timeFade), 1f - (currentTimeFade / timeFade), 1f - (currentTimeFade / timeFade));
             }
         }
     }
