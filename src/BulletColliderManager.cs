@@ -138,10 +138,10 @@ public class BulletColliderManager : MonoBehaviour {
 
 	void FXHitEffect() {
 
-		LayerMask hittableLayersMask = 12; 
+		LayerMask groundLayer = 12; 
 		RaycastHit rayCastHit;
 		Vector3 endPoint = transform.position;
-		if (Physics.Raycast (transform.position, Vector3.down, out rayCastHit, float.PositiveInfinity, 1 << (int)hittableLayersMask)) {
+		if (Physics.Raycast (transform.position, Vector3.down, out rayCastHit, float.PositiveInfinity, 1 << (int)groundLayer)) {
 			endPoint = rayCastHit.point;
 		}
 		LevelSettings.instance.fxManager.PlayOneShot (fxType, endPoint);

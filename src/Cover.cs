@@ -45,9 +45,9 @@ public class Cover : MonoBehaviour
         {
             // With 3 children the thresholds are 1, 0.667 and 0.333. The first child is shown at
             // full health.
-            float val = (transform.Find("Model").childCount - i);
-            val /= transform.Find("Model").childCount;
-            models.Add(val, child.gameObject);
+            float threshold = (transform.Find("Model").childCount - i);
+            threshold /= transform.Find("Model").childCount;
+            models.Add(threshold, child.gameObject);
 
             if (i != 0)
             {
@@ -100,14 +100,14 @@ public class Cover : MonoBehaviour
             //GET NEW MODEL
             float min = float.MaxValue;
             GameObject activeChild = null;
-            foreach (float val in models.Keys)
+            foreach (float threshold in models.Keys)
             {
-                if (rate < val)
+                if (rate < threshold)
                 {
-                    if (val < min)
+                    if (threshold < min)
                     {
-                        min = val;
-                        activeChild = (GameObject)models[val];
+                        min = threshold;
+                        activeChild = (GameObject)models[threshold];
                     }
                 }
             }

@@ -234,13 +234,13 @@ public class EnemyController : MonoBehaviour
 
         //Vars for MoveOnPath
         Quaternion orientation_ = transform.localRotation;
-        Vector3 vel_ = transform.position;
-        Vector3 nextPos_ = vel_;
+        Vector3 currentPos_ = transform.position;
+        Vector3 nextPos_ = currentPos_;
         //Avanzar
         speed = speedMoving * offsetMovement;
         // The final arguments are passed to Spline.MoveOnPath and pathEnemyInfo.step moves forward
         // by reference.
-        nextPos_ = Spline.MoveOnPath(pathEnemyInfo.miniPath, vel_, ref pathEnemyInfo.step, ref orientation_, speed, 100f, easingType, true, true);
+        nextPos_ = Spline.MoveOnPath(pathEnemyInfo.miniPath, currentPos_, ref pathEnemyInfo.step, ref orientation_, speed, 100f, easingType, true, true);
         //Mover
         orientation_.x = 0;
         orientation_.z = 0;

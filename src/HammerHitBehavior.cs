@@ -47,9 +47,9 @@ public class HammerHitBehavior : MonoBehaviour {
     // directly.
     hammerRigidBody.isKinematic = true;
     transform.position = this.initPos;
-    WaitForSeconds s = new WaitForSeconds(timeBetweenShakes);
+    WaitForSeconds waitBetweenShakes = new WaitForSeconds(timeBetweenShakes);
     while (shaking) {
-      yield return s;
+      yield return waitBetweenShakes;
       transform.position = this.initPos + Random.insideUnitSphere * amplitudeShake;
     }
 

@@ -156,11 +156,11 @@ public class HerejeController : EnemyController
 
         EnemyController enemyController = null;
 
-        foreach (Collider obj in objectsInRange)
+        foreach (Collider objectInRange in objectsInRange)
         {
             // Several hit colliders can belong to one enemy, so each is traced to the
             // EnemyController on its root object.
-            enemyController = obj.transform.root.GetComponent<EnemyController>();
+            enemyController = objectInRange.transform.root.GetComponent<EnemyController>();
 
             // Excluding this enemy and those already hit means each other enemy takes explosion
             // damage only once.

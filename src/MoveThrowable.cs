@@ -35,7 +35,7 @@ public class MoveThrowable : MonoBehaviour
     /// </summary>
     private IEnumerator RotateModel()
     {
-        WaitForSeconds t = new WaitForSeconds(0.1f);
+        WaitForSeconds waitStep = new WaitForSeconds(0.1f);
         while (true)
         {
             // No rotation while time is paused.
@@ -48,7 +48,7 @@ public class MoveThrowable : MonoBehaviour
                     thisTransform.Rotate(transform.right, speedRotate);
                 }
             }
-            yield return t;
+            yield return waitStep;
         }
     }
 }

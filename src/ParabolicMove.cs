@@ -44,9 +44,9 @@ public class ParabolicMove : MonoBehaviour
             targetPos = target.position;
         }
         elapsed += Time.deltaTime;
-        float f = Mathf.Clamp(elapsed / duration, 0f, 1f);
-        transform.position = Vector3.Lerp(startPos, targetPos, f) + Vector3.up * (height * 4f * f * (1f - f));
-        if (f >= 1f)
+        float progress = Mathf.Clamp(elapsed / duration, 0f, 1f);
+        transform.position = Vector3.Lerp(startPos, targetPos, progress) + Vector3.up * (height * 4f * progress * (1f - progress));
+        if (progress >= 1f)
         {
             moving = false;
             target = null;

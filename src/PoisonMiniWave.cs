@@ -49,23 +49,23 @@ public class PoisonMiniWave : MonoBehaviour
         }
         else
         {
-            int layerMask = LayerMask.NameToLayer("PotionTerrain");
-            int layerMask2 = 1 << layerMask;
+            int terrainLayer = LayerMask.NameToLayer("PotionTerrain");
+            int terrainMask = 1 << terrainLayer;
 
             // Casts down from 20 units above along 30 units of ray, so terrain up to 10 units
             // below is found.
-            Vector3 p = new Vector3(transform.position.x, transform.position.y + 20.0f, transform.position.z);
-            Vector3 d = new Vector3(0,0, -speed);
+            Vector3 rayOrigin = new Vector3(transform.position.x, transform.position.y + 20.0f, transform.position.z);
+            Vector3 step = new Vector3(0,0, -speed);
 
-            RaycastHit rc;
+            RaycastHit hit;
 
-            if (Physics.Raycast(p, Vector3.down, out rc, 30.0f, layerMask2))
+            if (Physics.Raycast(rayOrigin, Vector3.down, out hit, 30.0f, terrainMask))
             {
                 // Keeps the strip 1 unit above the PotionTerrain surface it hits.
-                d.y = (rc.point.y + 1) - transform.position.y;
+                step.y = (hit.point.y + 1) - transform.position.y;
             }
 
-            transform.Translate(d);
+            transform.Translate(step);
             // Each step starts a new coroutine, which repeats until End is called.
             StartCoroutine(MoveWave());
         }

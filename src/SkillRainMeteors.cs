@@ -159,8 +159,8 @@ public class SkillRainMeteors : SkillRain {
 			// ShakeScreen ignores calls while one is running, so only the first meteor starts the
 			// shake for the whole rain.
 			StartCoroutine (ShakeScreen (numElements * timeBetweenElements));
-			Vector3 vel = (endPoint - initPoint);
-			vel.Normalize ();
+			Vector3 direction = (endPoint - initPoint);
+			direction.Normalize ();
 
 			// Velocities are cleared before the new force so a reused meteor does not keep its
 			// previous motion.
@@ -172,7 +172,7 @@ public class SkillRainMeteors : SkillRain {
 			rigidBody.angularVelocity = Vector3.zero;
 
 			rigidBody.transform.position = initPoint;
-			rigidBody.AddForce (vel * force);
+			rigidBody.AddForce (direction * force);
 			rigidBody.AddTorque (Vector3.up * Random.Range(minTorque, maxTorque));
 
 			meteorIndex++;

@@ -12,10 +12,10 @@ public class SkillWave : Skill {
 
 	// Use this for initialization
 	void Start () {
-		Transform characterPos = LevelSettings.instance.characterController.transform;
+		Transform characterTransform = LevelSettings.instance.characterController.transform;
 		// The wave origin is the character's ground position with y forced to 0, taken once at
 		// Start.
-		pCharacter = new Vector3 (characterPos.position.x, 0, characterPos.position.z);
+		pCharacter = new Vector3 (characterTransform.position.x, 0, characterTransform.position.z);
 	}
 
 	/// <summary>

@@ -129,9 +129,9 @@ public class TowerAttack : MonoBehaviour {
 
   protected virtual void ClearNullEnemies() {
     int enemiesCount = enemies.Count;
-    enemies.RemoveAll((EnemyController enemyGO) => {
+    enemies.RemoveAll((EnemyController trackedEnemy) => {
       // Hidden or dead enemies are dropped too, since they may never fire OnTriggerExit.
-      return enemyGO == null || (!enemyGO.gameObject.activeSelf) || enemyGO.IsDead();
+      return trackedEnemy == null || (!trackedEnemy.gameObject.activeSelf) || trackedEnemy.IsDead();
     });
 
     if (enemies.Count < enemiesCount)

@@ -40,8 +40,8 @@ public class TowerAttackElectric : TowerAttack {
 	void ApplyDamage (Vector3 endPoint) {
 		Collider[] objectsInRange = Physics.OverlapSphere(endPoint, radius);
 		// Seeded with the main target so the area pass does not damage it a second time.
-		List <EnemyController> objectController = new List<EnemyController> ();
-		objectController.Add (enemy);
+		List <EnemyController> hitEnemies = new List<EnemyController> ();
+		hitEnemies.Add (enemy);
 
 		towerAnimationElectric.ActiveExplosion (endPoint);
 
@@ -49,8 +49,8 @@ public class TowerAttackElectric : TowerAttack {
 		foreach(Collider objectInRange in objectsInRange) {
 			enemyController = objectInRange.transform.root.GetComponent<EnemyController>();
 			if(enemyController != null) {
-				if(!objectController.Contains(enemyController)) {
-					objectController.Add(enemyController);
+				if(!hitEnemies.Contains(enemyController)) {
+					hitEnemies.Add(enemyController);
 					enemyController.GetDamageNormal(damage, tower.type);
 				}
 			}
