@@ -129,25 +129,25 @@ public class EjectParts : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    private IEnumerator DestroyThis(float t, GameObject o)
+    private IEnumerator DestroyThis(float t, GameObject target)
     {
         yield return new WaitForSeconds(t);
-        Destroy(o);
+        Destroy(target);
     }
 
-    private IEnumerator DesactiveThis(float t, GameObject o)
+    private IEnumerator DesactiveThis(float t, GameObject part)
     {
         yield return new WaitForSeconds(t);
         // A part named "Shield" has its children destroyed before it is reused.
-        if (o.name.Equals("Shield"))
+        if (part.name.Equals("Shield"))
         {
-            foreach (Transform child in o.transform)
+            foreach (Transform child in part.transform)
             {
                 Destroy(child.gameObject);
             }
         }
 
-        Rigidbody r = o.GetComponent<Rigidbody>();        
+        Rigidbody r = part.GetComponent<Rigidbody>();        
         
         if (r == null)
         {
@@ -158,9 +158,9 @@ public class EjectParts : MonoBehaviour
         r.useGravity = false;        
         // Reparented under this object rather than its original parent; the stored local pose only
         // lines up when these match.
-        o.transform.parent = transform;
-        o.transform.localPosition = initPositions[o.name];
-        o.transform.localRotation = initRotations[o.name];
+        part.transform.parent = transform;
+        part.transform.localPosition = initPositions[part.name];
+        part.transform.localRotation = initRotations[part.name];
     }
 
     /// <summary>

@@ -554,20 +554,20 @@ public class EnemyController : MonoBehaviour
             ChangeState(ENEMY_STATE.IN_BARRICADE);
     }
 	//Exit from Barricade
-	public void ExitFromBarricade(BarricadeLogic b)
+	public void ExitFromBarricade(BarricadeLogic barricade)
     {
         Utils.Log("Exit Barricade");
         barricadeLogic = null;
         ChangeState(ENEMY_STATE.EXIT_BARRICADE);
     }
     //Enter in Barricade
-    public void EnterInBarricade(BarricadeLogic b)
+    public void EnterInBarricade(BarricadeLogic barricade)
     {
         Utils.Log("Enter Barricade");
         // Re-entering the same barricade is ignored so no second wait coroutine starts.
-        if(barricadeLogic != b)
+        if(barricadeLogic != barricade)
         {
-            barricadeLogic = b;
+            barricadeLogic = barricade;
             ChangeState(ENEMY_STATE.IN_BARRICADE);
         }
     }
@@ -606,7 +606,7 @@ public class EnemyController : MonoBehaviour
     }
 
     //Get Effects
-    public void GetPoisoned(Damage d, ELEMENT_TYPE type)
+    public void GetPoisoned(Damage d, ELEMENT_TYPE deadType)
     {
         // GetNormal clears any earlier effect first, so only one effect is active at a time.
         GetNormal();
@@ -625,7 +625,7 @@ public class EnemyController : MonoBehaviour
         // Each tick does 10 percent of the poisoning hit as normal damage, e.g. 45 becomes
         // round(4.5)=4 (round to even).
         poisonDamage.damage = Mathf.RoundToInt(d.damage * 0.1f);
-        poisonEffectRoutine = StartCoroutine(PoisonEffect(poisonDamage, type));
+        poisonEffectRoutine = StartCoroutine(PoisonEffect(poisonDamage, deadType));
     }
 
     public void GetFrozen()
@@ -679,13 +679,13 @@ public class EnemyController : MonoBehaviour
         offsetMovement = 1f;
     }
 
-    IEnumerator PoisonEffect(Damage d, ELEMENT_TYPE type)
+    IEnumerator PoisonEffect(Damage d, ELEMENT_TYPE deadType)
     {
         // Ends when GetNormal clears isPoisoned. The first tick comes one second after poisoning.
         while (isPoisoned)
         {
             yield return new WaitForSeconds(1f);
-            GetDamageNormal(d, type);
+            GetDamageNormal(d, deadType);
         }
     }
 

@@ -105,7 +105,7 @@ public class GladiadorPesadoController : EnemyController
     /// The first critical hit not of sensibleToDamage only ejects the visor; the body takes damage
     /// only after the visor is gone or for the sensitive type.
     /// </summary>
-    public override void GetDamageCritical(Damage d, ELEMENT_TYPE type)
+    public override void GetDamageCritical(Damage d, ELEMENT_TYPE deadType)
     {
         Utils.Log("Get Damage Critical Visor");
         if (!IsDead())
@@ -124,7 +124,7 @@ public class GladiadorPesadoController : EnemyController
             }
             else
             {
-                base.GetDamageCritical(d, type);
+                base.GetDamageCritical(d, deadType);
             }
         }
     }

@@ -117,7 +117,7 @@ public class MedievalController : EnemyController
     /// The first non-sensitive critical hit ejects the visor and does no body damage; later or
     /// sensitive hits go to the base handler.
     /// </summary>
-    public override void GetDamageCritical(Damage d, ELEMENT_TYPE type)
+    public override void GetDamageCritical(Damage d, ELEMENT_TYPE deadType)
     {
         Utils.Log("Get Damage Critical Visor");
         if (!IsDead())
@@ -134,7 +134,7 @@ public class MedievalController : EnemyController
             }
             else
             {
-                base.GetDamageCritical(d, type);
+                base.GetDamageCritical(d, deadType);
             }
         }
 
@@ -151,7 +151,7 @@ public class MedievalController : EnemyController
     /// Works like the visor: the first shield hit breaks the shield and plays the broken sound, and
     /// later hits reach the base handler.
     /// </summary>
-    public override void GetDamageShield(Damage d, ELEMENT_TYPE type)
+    public override void GetDamageShield(Damage d, ELEMENT_TYPE deadType)
     {
         Utils.Log("Get Damage Shield");
         if (!IsDead())
@@ -169,7 +169,7 @@ public class MedievalController : EnemyController
             }
             else
             {
-                base.GetDamageShield(d, type);
+                base.GetDamageShield(d, deadType);
             }
         }
 
