@@ -45,9 +45,9 @@ public class Cover : MonoBehaviour
         {
             // With 3 children the thresholds are 1, 0.667 and 0.333. The first child is shown at
             // full health.
-            float val = (transform.Find("Model").childCount - i);
-            val /= transform.Find("Model").childCount;
-            models.Add(val, child.gameObject);
+            float threshold = (transform.Find("Model").childCount - i);
+            threshold /= transform.Find("Model").childCount;
+            models.Add(threshold, child.gameObject);
 
             if (i != 0)
             {
@@ -95,19 +95,19 @@ public class Cover : MonoBehaviour
         {
             // This picks the smallest threshold above rate. At 50 of 100 with 3 models, 0.667 wins
             // and the second child shows.
-            float rate = (float)health / (float)healthMax;
+            float rate = health / healthMax;
 
             //GET NEW MODEL
             float min = float.MaxValue;
             GameObject activeChild = null;
-            foreach (float val in models.Keys)
+            foreach (float threshold in models.Keys)
             {
-                if (rate < val)
+                if (rate < threshold)
                 {
-                    if (val < min)
+                    if (threshold < min)
                     {
-                        min = val;
-                        activeChild = (GameObject)models[val];
+                        min = threshold;
+                        activeChild = (GameObject)models[threshold];
                     }
                 }
             }
@@ -156,8 +156,7 @@ public class Cover : MonoBehaviour
     {
         if (shaking)
         {
-            Vector3 newPos = initPos + Random.insideUnitSphere * amplitudeShake;
-            transform.position = newPos;
+            transform.position = initPos + Random.insideUnitSphere * amplitudeShake;
         }
     }
 }
