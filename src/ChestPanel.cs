@@ -109,7 +109,7 @@ public class ChestPanel : MonoBehaviour
 
 	private bool extraItem;
 
-	private int item;
+	private int itemIndex;
 
 	private bool showGold;
 
@@ -178,7 +178,7 @@ public class ChestPanel : MonoBehaviour
 
 	private void OnEnable()
 	{
-		item = 0;
+		itemIndex = 0;
 		showGold = false;
 		showGems = false;
 		extraItem = false;
@@ -206,7 +206,7 @@ public class ChestPanel : MonoBehaviour
 
 	private void OnDisable()
 	{
-		item = 0;
+		itemIndex = 0;
 		showGold = false;
 		showGems = false;
 		extraItem = false;
@@ -218,10 +218,10 @@ public class ChestPanel : MonoBehaviour
 	/// GachaManager's rewards, so it must run before the chest is tapped. A level chest during
 	/// STEP15 gets tutorial rewards and moves the tutorial to STEP16.
 	/// </summary>
-	public void UpdateChestType(GachaManager.CHEST_TYPES t, bool shopChest)
+	public void UpdateChestType(GachaManager.CHEST_TYPES chestType, bool shopChest)
 	{
-		type = t;
-		switch (t)
+		type = chestType;
+		switch (chestType)
 		{
 		case GachaManager.CHEST_TYPES.FREE_CHEST:
 			chest.model.material = freeChestMaterial;
@@ -335,7 +335,7 @@ public class ChestPanel : MonoBehaviour
 		{
 			SoundManager.instance.PlayClip(getCardSound, false);
 		}
-		if (item < GachaManager.instance.currentRewards.Count)
+		if (itemIndex < GachaManager.instance.currentRewards.Count)
 		{
 			DeactiveItem();
 			GetItem();
@@ -455,7 +455,7 @@ public class ChestPanel : MonoBehaviour
 
 	/// <summary>
 	/// The sprite is picked from the stage: a card while gold is not reached, then gold, then gems.
-	/// While showGold is false, item must be below currentRewards.Count. The tweens are kept in
+	/// While showGold is false, itemIndex must be below currentRewards.Count. The tweens are kept in
 	/// tweenersMovement so SkipStep can speed them up.
 	/// </summary>
 	private void GetItem()
@@ -464,7 +464,7 @@ public class ChestPanel : MonoBehaviour
 		grayParticles.gameObject.SetActive(value: false);
 		if (!showGold)
 		{
-			questionCard.sprite = GetQuestionSprite(GachaManager.instance.currentRewards[item].element.GetComponent<GachaItem>().rarity);
+			questionCard.sprite = GetQuestionSprite(GachaManager.instance.currentRewards[itemIndex].element.GetComponent<GachaItem>().rarity);
 		}
 		else if (!showGems)
 		{
@@ -521,22 +521,22 @@ public class ChestPanel : MonoBehaviour
 		}
 		if (!GameManager.instance.tutorialDone && !GameManager.instance.ftueDone)
 		{
-			if (item == 0)
+			if (itemIndex == 0)
 			{
 				PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.CogeRecompensa_1_1);
-				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[item].element.GetComponent<ItemInfo>().previewElementType.ToString());
+				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[itemIndex].element.GetComponent<ItemInfo>().previewElementType.ToString());
 				AnalyticsManager.instance.FtueStepEvent(false, true, false);
 			}
-			else if (item == 1)
+			else if (itemIndex == 1)
 			{
 				PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.CogeRecompensa_1_2);
-				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[item].element.GetComponent<ItemInfo>().previewElementType.ToString());
+				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[itemIndex].element.GetComponent<ItemInfo>().previewElementType.ToString());
 				AnalyticsManager.instance.FtueStepEvent(false, true, false);
 			}
-			else if (item == 2)
+			else if (itemIndex == 2)
 			{
 				PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.CogeRecompensa_1_3);
-				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[item].element.GetComponent<ItemInfo>().previewElementType.ToString());
+				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[itemIndex].element.GetComponent<ItemInfo>().previewElementType.ToString());
 				AnalyticsManager.instance.FtueStepEvent(false, true, false);
 			}
 			else if (showGold)
@@ -554,10 +554,10 @@ public class ChestPanel : MonoBehaviour
 			{
 				return;
 			}
-			if (item == 0 && PersistentDataObject.instance.GetFtueStep().Equals(FTUE_STEP_NAME.PulsaAbrirCofre_2))
+			if (itemIndex == 0 && PersistentDataObject.instance.GetFtueStep().Equals(FTUE_STEP_NAME.PulsaAbrirCofre_2))
 			{
 				PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.CogeRecompensa_2_1);
-				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[item].element.GetComponent<ItemInfo>().previewElementType.ToString());
+				PersistentDataObject.instance.SetString(STRING_PARAMS.nombreRecompensa, GachaManager.instance.currentRewards[itemIndex].element.GetComponent<ItemInfo>().previewElementType.ToString());
 				AnalyticsManager.instance.FtueStepEvent(false, true, false);
 			}
 			else if (showGold && PersistentDataObject.instance.GetFtueStep().Equals(FTUE_STEP_NAME.CogeRecompensa_2_1))
@@ -612,7 +612,7 @@ public class ChestPanel : MonoBehaviour
 		}
 		if (!showGold)
 		{
-			PrepareCard(GachaManager.instance.currentRewards[item]);
+			PrepareCard(GachaManager.instance.currentRewards[itemIndex]);
 			return;
 		}
 		// A multiplier other than NO_MULTIPLY is drawn when the gold video is offered. After the
@@ -661,9 +661,9 @@ public class ChestPanel : MonoBehaviour
 	/// </summary>
 	private void PrepareCard(GachaManager.ItemReward itemReward)
 	{
-		ItemInfo component = itemReward.element.GetComponent<ItemInfo>();
-		questionCard.sprite = component.gameIcon;
-		cardName.localizedKey = component.objectName;
+		ItemInfo itemInfo = itemReward.element.GetComponent<ItemInfo>();
+		questionCard.sprite = itemInfo.gameIcon;
+		cardName.localizedKey = itemInfo.objectName;
 		cardName.UpdateText();
 		amountInfo = itemReward.element.GetComponent<GachaItem>().amountInfo;
 		gachaInfo.text = (amountInfo.amount - itemReward.amount).ToString() + "/" + amountInfo.amountNeeded;
@@ -685,7 +685,7 @@ public class ChestPanel : MonoBehaviour
 		cardAmount.text = "x" + itemReward.amount;
 		// The index advances at reveal time, not in GetItem. GetItem's FTUE block still reads the
 		// card being revealed, and OnClickAgainChest sees the next index only after this flip.
-		item++;
+		itemIndex++;
 	}
 
 	/// <summary>
@@ -797,13 +797,13 @@ public class ChestPanel : MonoBehaviour
 			// Cumulative draw: at or below doubleProb gives X2, up to doubleProb + tripleProb
 			// gives X3, and the rest gives X4. With the defaults, 0–0.4 is X2, up to 0.75 is X3,
 			// and above that is X4. The multiplier is fixed here, before the video is watched.
-			float num = UnityEngine.Random.Range(0f, 1f);
-			if (num <= doubleProb)
+			float roll = UnityEngine.Random.Range(0f, 1f);
+			if (roll <= doubleProb)
 			{
 				goldMultiplier = GOLD_REWARDS.MULTIPLY_X2;
 				buttonText.localizedKey = multiplyX2Label;
 			}
-			else if (num <= tripleProb + doubleProb)
+			else if (roll <= tripleProb + doubleProb)
 			{
 				goldMultiplier = GOLD_REWARDS.MULTIPLY_X3;
 				buttonText.localizedKey = multiplyX3Label;
