@@ -399,7 +399,7 @@ public class ChestPanel : MonoBehaviour
 						PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.FinFtue);
 						AnalyticsManager.instance.FtueStepEvent(false, false, false);
 					}
-					if (!GameManager.instance.rateUsShown && (int)type >= 2 && (int)type <= 5)
+					if (!GameManager.instance.rateUsShown && type >= GachaManager.CHEST_TYPES.WOODEN_CHEST && type <= GachaManager.CHEST_TYPES.EVIL_CHEST)
 					{
 						GameManager.instance.DoRateUs();
 						GUIManagerMenu.instance.OpenRateUs();
@@ -432,7 +432,7 @@ public class ChestPanel : MonoBehaviour
 				PersistentDataObject.instance.SetFtueStep(FTUE_STEP_NAME.FinFtue);
 				AnalyticsManager.instance.FtueStepEvent(false, false, false);
 			}
-			if (!GameManager.instance.rateUsShown && (int)type >= 2 && (int)type <= 5)
+			if (!GameManager.instance.rateUsShown && type >= GachaManager.CHEST_TYPES.WOODEN_CHEST && type <= GachaManager.CHEST_TYPES.EVIL_CHEST)
 			{
 				GameManager.instance.DoRateUs();
 				GUIManagerMenu.instance.OpenRateUs();
