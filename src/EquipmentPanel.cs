@@ -491,10 +491,10 @@ public class EquipmentPanel : MonoBehaviour
 
             // A fresh ArrowAmount is added to selectedArrows, so the list stays in the same order
             // as the filled quiver slots. RemoveArrow depends on that order.
-            UserManager.ArrowAmount aa = new UserManager.ArrowAmount();
-            aa.arrow = UserManager.instance.arrows[index].arrow;
-            aa.amount = UserManager.instance.arrows[index].amount;
-            UserManager.instance.selectedArrows.Add(aa);
+            UserManager.ArrowAmount arrowAmount = new UserManager.ArrowAmount();
+            arrowAmount.arrow = UserManager.instance.arrows[index].arrow;
+            arrowAmount.amount = UserManager.instance.arrows[index].amount;
+            UserManager.instance.selectedArrows.Add(arrowAmount);
 
             // Slot 0 always holds the default arrow, which is added automatically. Only arrows the
             // player adds get an analytics event, a sound and a back-link from the quiver slot to
@@ -502,7 +502,7 @@ public class EquipmentPanel : MonoBehaviour
             if (quiverIndex > 0)
             {
                 PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                    "equipa_MUNICION_" + aa.arrow.GetComponent<GachaItem>().level + "_" + aa.arrow.arrowType + "_" + aa.arrow.damage.damageType);
+                    "equipa_MUNICION_" + arrowAmount.arrow.GetComponent<GachaItem>().level + "_" + arrowAmount.arrow.arrowType + "_" + arrowAmount.arrow.damage.damageType);
                 AnalyticsManager.instance.UseGUI();
 
                 quiverButtonsScripts[quiverIndex].arrowButton = arrowsButtons[index];
@@ -526,9 +526,9 @@ public class EquipmentPanel : MonoBehaviour
         // selectedIndex must be below quiverIndex so that it points at both a filled slot and an
         // entry in selectedArrows. The analytics event is built from the entry before it is
         // removed.
-        UserManager.ArrowAmount aa = UserManager.instance.selectedArrows[selectedIndex];
+        UserManager.ArrowAmount arrowAmount = UserManager.instance.selectedArrows[selectedIndex];
         PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-            "desequipa_MUNICION_" + aa.arrow.GetComponent<GachaItem>().level + "_" + aa.arrow.arrowType + "_" + aa.arrow.damage.damageType);
+            "desequipa_MUNICION_" + arrowAmount.arrow.GetComponent<GachaItem>().level + "_" + arrowAmount.arrow.arrowType + "_" + arrowAmount.arrow.damage.damageType);
         AnalyticsManager.instance.UseGUI();
 
         UserManager.instance.selectedArrows.RemoveAt(selectedIndex);
@@ -597,18 +597,18 @@ public class EquipmentPanel : MonoBehaviour
             {
                 // The unequip event is taken from the stored selection before it is replaced. The
                 // equip event below reads the new one.
-                Bow b = UserManager.instance.bows[UserManager.instance.GetSelectedBow()];
-                GachaItem bg = b.GetComponent<GachaItem>();
+                Bow previousBow = UserManager.instance.bows[UserManager.instance.GetSelectedBow()];
+                GachaItem previousGachaItem = previousBow.GetComponent<GachaItem>();
                 // Items without a GachaItem are reported as level LVL1.
-                if (bg != null)
+                if (previousGachaItem != null)
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "desequipa_ARCO_" + bg.level + "_" + b.type);
+                        "desequipa_ARCO_" + previousGachaItem.level + "_" + previousBow.type);
                 }
                 else
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "desequipa_ARCO_" + GachaManager.LEVELS.LVL1 + "_" + b.type);
+                        "desequipa_ARCO_" + GachaManager.LEVELS.LVL1 + "_" + previousBow.type);
                 }
                 AnalyticsManager.instance.UseGUI();
 
@@ -619,23 +619,23 @@ public class EquipmentPanel : MonoBehaviour
                 bowPreviews[selectedBow].gameObject.SetActive(true);
                 UserManager.instance.SetSelectedBow(selectedBow);
 
-                Bow bei = UserManager.instance.bows[UserManager.instance.GetSelectedBow()];
-                GachaItem bige = bei.GetComponent<GachaItem>();
-                if (bige != null)
+                Bow equippedBow = UserManager.instance.bows[UserManager.instance.GetSelectedBow()];
+                GachaItem equippedGachaItem = equippedBow.GetComponent<GachaItem>();
+                if (equippedGachaItem != null)
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "equipa_ARCO_" + bige.level + "_" + bei.type);
+                        "equipa_ARCO_" + equippedGachaItem.level + "_" + equippedBow.type);
                 }
                 else
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "equipa_ARCO_" + GachaManager.LEVELS.LVL1 + "_" + bei.type);
+                        "equipa_ARCO_" + GachaManager.LEVELS.LVL1 + "_" + equippedBow.type);
                 }
                 AnalyticsManager.instance.UseGUI();
 
                 if (!init)
                 {
-                    itemLocalized.localizedKey = bei.GetComponent<ItemInfo>().objectName;
+                    itemLocalized.localizedKey = equippedBow.GetComponent<ItemInfo>().objectName;
                     itemLocalized.UpdateText();
 
                     ShowMessage();
@@ -664,17 +664,17 @@ public class EquipmentPanel : MonoBehaviour
         {
             if (bracerPreviews[i].type.Equals(UserManager.instance.bracers[index].type))
             {
-                Bracer b = UserManager.instance.bracers[UserManager.instance.GetSelectedBracer()];
-                GachaItem bg = b.GetComponent<GachaItem>();
-                if (bg != null)
+                Bracer previousBracer = UserManager.instance.bracers[UserManager.instance.GetSelectedBracer()];
+                GachaItem previousGachaItem = previousBracer.GetComponent<GachaItem>();
+                if (previousGachaItem != null)
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "desequipa_BRAZAL_" + bg.level + "_" + b.type);
+                        "desequipa_BRAZAL_" + previousGachaItem.level + "_" + previousBracer.type);
                 }
                 else
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "desequipa_BRAZAL_" + GachaManager.LEVELS.LVL1 + "_" + b.type);
+                        "desequipa_BRAZAL_" + GachaManager.LEVELS.LVL1 + "_" + previousBracer.type);
                 }
                 AnalyticsManager.instance.UseGUI();
 
@@ -684,23 +684,23 @@ public class EquipmentPanel : MonoBehaviour
                 bracerPreviews[selectedBracer].gameObject.SetActive(true);
                 UserManager.instance.SetSelectedBracer(selectedBracer);
 
-                Bracer bi = UserManager.instance.bracers[UserManager.instance.GetSelectedBracer()];
-                GachaItem bige = bi.GetComponent<GachaItem>();
-                if (bige != null)
+                Bracer equippedBracer = UserManager.instance.bracers[UserManager.instance.GetSelectedBracer()];
+                GachaItem equippedGachaItem = equippedBracer.GetComponent<GachaItem>();
+                if (equippedGachaItem != null)
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "equipa_BRAZAL_" + bige.level + "_" + bi.type);
+                        "equipa_BRAZAL_" + equippedGachaItem.level + "_" + equippedBracer.type);
                 }
                 else
                 {
                     PersistentDataObject.instance.SetString(STRING_PARAMS.guiInteractor,
-                        "equipa_BRAZAL_" + GachaManager.LEVELS.LVL1 + "_" + bi.type);
+                        "equipa_BRAZAL_" + GachaManager.LEVELS.LVL1 + "_" + equippedBracer.type);
                 }
                 AnalyticsManager.instance.UseGUI();
 
                 if (!init)
                 {
-                    itemLocalized.localizedKey = bi.GetComponent<ItemInfo>().objectName;
+                    itemLocalized.localizedKey = equippedBracer.GetComponent<ItemInfo>().objectName;
                     itemLocalized.UpdateText();
 
                     ShowMessage();
