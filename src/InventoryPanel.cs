@@ -625,10 +625,10 @@ public class InventoryPanel : MonoBehaviour {
 	/// animation is skipped.
 	/// </summary>
 	private void OpenSelectedArrow(StoreElement element, bool isDefault = false, bool isUpgrade = false){
-		ItemInfo iFo = element.element.GetComponent<ItemInfo>();
+		ItemInfo itemInfo = element.element.GetComponent<ItemInfo>();
 		GachaItem auxGachaItem = element.element.GetComponent<GachaItem>();
 		Arrow auxArrow = element.element.GetComponent<Arrow> ();
-		int arrowAmount = UserManager.instance.GetArrowAmount(iFo.previewElementType);
+		int arrowAmount = UserManager.instance.GetArrowAmount(itemInfo.previewElementType);
 		SoundManager.instance.PlayClip(selectItemSound);
 		selectedArrowDamageTimePanel.SetActive (false);
 		if (auxArrow.IsPoison) {
@@ -642,11 +642,11 @@ public class InventoryPanel : MonoBehaviour {
 			selectedArrowPanel.transform.DOMove (normalPos.position, 0.3f).SetEase (Ease.OutBack);
 		}
 		selectedArrowPanel.SetActive(true);
-		selectedArrowName.localizedKey = iFo.objectName;
+		selectedArrowName.localizedKey = itemInfo.objectName;
 		selectedArrowName.UpdateText();
 		selectedArrowDamage.text = auxArrow.damage.damage.ToString();
 		selectedArrowAmount.text = arrowAmount.ToString();
-		selectedArrowIcon.sprite = iFo.gameIcon;
+		selectedArrowIcon.sprite = itemInfo.gameIcon;
 		if(auxArrow.arrowType.Equals(Arrow.ARROW_TYPES.ELEMENTAL)){
 			selectedArrowDamageText.localizedKey = "DAMAGE_LABEL";
 		}else if(auxArrow.arrowType.Equals(Arrow.ARROW_TYPES.MULTIPLE)){
@@ -698,11 +698,11 @@ public class InventoryPanel : MonoBehaviour {
 			if (auxArrow.IsPoison) {
 				selectedArrowDamageTimeImprove.text = "+" + (nextUpgrade.damage - auxArrow.damage.damage).ToString ();
 			}
-			// auxResult is the gold left after paying. If it is negative, its absolute value is
+			// goldLeft is the gold left after paying. If it is negative, its absolute value is
 			// the missing gold offered for gems. Example: gold 80, cost 100 gives -20, so the
 			// dialog asks for 20 gold.
-			int auxResult = UserManager.instance.GetGold() - cost;
-			if(auxResult >= 0){
+			int goldLeft = UserManager.instance.GetGold() - cost;
+			if(goldLeft >= 0){
 				selectedArrowUpgradeButton.image.sprite = canUpgradeSprite;
 				selectedArrowCost.color = Color.white;
 				selectedArrowUpgradeButton.onClick.AddListener (
@@ -732,12 +732,12 @@ public class InventoryPanel : MonoBehaviour {
 				selectedArrowCost.color = Color.red;
 				selectedArrowUpgradeButton.onClick.AddListener (
 					delegate{
-						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -auxResult);
+						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -goldLeft);
 						GUIManagerMenu.instance.buyMorePanelScript.AddAction(
 							delegate{
 								// The gem price is asked for only the missing gold. If the player
 								// has fewer gems, the shop opens on the gems zone instead.
-								int gemsAmount = UserManager.instance.GetGemsPerGold(-auxResult);
+								int gemsAmount = UserManager.instance.GetGemsPerGold(-goldLeft);
 								if(gemsAmount <= UserManager.instance.GetGems()){
 									AdsManager.showInterAd2();
 									GUIManagerMenu.instance.CloseBuyMore();
@@ -789,7 +789,7 @@ public class InventoryPanel : MonoBehaviour {
 	/// Towers have no default mode, so the cost, level and progress are always shown.
 	/// </summary>
 	private void OpenSelectedTower(StoreElement element, bool isUpgrade = false){
-		ItemInfo iFo = element.element.GetComponent<ItemInfo>();
+		ItemInfo itemInfo = element.element.GetComponent<ItemInfo>();
 		GachaItem auxGachaItem = element.element.GetComponent<GachaItem>();
 		SoundManager.instance.PlayClip(selectItemSound);
 		if(!isUpgrade){
@@ -797,22 +797,22 @@ public class InventoryPanel : MonoBehaviour {
 			selectedTowerPanel.transform.DOMove (normalPos.position, 0.3f).SetEase (Ease.OutBack);
 		}
 		selectedTowerPanel.SetActive(true);
-		selectedTowerName.localizedKey = iFo.objectName;
+		selectedTowerName.localizedKey = itemInfo.objectName;
 		selectedTowerName.UpdateText();
 		selectedTowerDamageTimePanel.SetActive (false);
 		// The base value depends on the element type: resistance for a barricade, damage for the
 		// explosive and mushroom, and the tower attack damage otherwise. The same value feeds the
 		// "+" gain below.
 		int baseDamage;
-		if(iFo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_BARRICADE)){
+		if(itemInfo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_BARRICADE)){
 			selectedTowerDamageLabel.localizedKey = "RESISTANCE_LABEL";
 			baseDamage = element.element.GetComponent<BarricadeLogic>().resistance;
 			selectedTowerDamage.text = baseDamage.ToString();
-		}else if(iFo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_EXPLOSIVE)){
+		}else if(itemInfo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_EXPLOSIVE)){
 			selectedTowerDamageLabel.localizedKey = "DAMAGE_ENEMY_LABEL";
 			baseDamage = element.element.GetComponent<ExplosiveBarrelLogic>().damage.damage;
 			selectedTowerDamage.text = baseDamage.ToString();
-		}else if(iFo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_MUSHROOM)){
+		}else if(itemInfo.previewElementType.Equals(ELEMENT_TYPE.STRATEGIC_MUSHROOM)){
 			selectedTowerDamageLabel.localizedKey = "DAMAGE_ENEMY_LABEL";
 			baseDamage = element.element.GetComponent<MushroomLogic>().damage.damage;
 			selectedTowerDamage.text = baseDamage.ToString();
@@ -823,14 +823,14 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			selectedTowerDamageLabel.localizedKey = "DAMAGE_ENEMY_LABEL";
 			baseDamage = element.element.GetComponent<TowerAttack>().damage.damage;
-			if (iFo.previewElementType.Equals(ELEMENT_TYPE.TOWER_POISON1)) {
+			if (itemInfo.previewElementType.Equals(ELEMENT_TYPE.TOWER_POISON1)) {
 				selectedTowerDamageTimePanel.SetActive (true);
 				selectedTowerDamageTime.text = baseDamage.ToString ();
 			}
 			selectedTowerDamage.text = baseDamage.ToString();
 		}
 		selectedTowerDamageLabel.UpdateText();
-		selectedTowerIcon.sprite = iFo.gameIcon;
+		selectedTowerIcon.sprite = itemInfo.gameIcon;
 		int cost = GachaManager.instance.GetUpgradeCost(auxGachaItem);
 		selectedTowerLevel.text = auxGachaItem.level.ToString();
 		selectedTowerGachaInfo.text = auxGachaItem.amountInfo.amount + "/" + auxGachaItem.amountInfo.amountNeeded;
@@ -846,19 +846,19 @@ public class InventoryPanel : MonoBehaviour {
 			selectedTowerCost.color = Color.white;
 			selectedTowerDamageImprove.text = string.Empty;
 			// Only types that show the time row clear or fill its gain text.
-			if (iFo.previewElementType.Equals (ELEMENT_TYPE.TOWER_POISON1) || iFo.previewElementType.Equals (ELEMENT_TYPE.STRATEGIC_MUSHROOM)) {
+			if (itemInfo.previewElementType.Equals (ELEMENT_TYPE.TOWER_POISON1) || itemInfo.previewElementType.Equals (ELEMENT_TYPE.STRATEGIC_MUSHROOM)) {
 				selectedTowerDamageTimeImprove.text = string.Empty;
 			}
 		}else{
 			// The next level's value from GachaManager is compared with the current base value.
 			// For example, 30 against 25 shows "+5".
-			int auxDmg = GachaManager.instance.GetTowerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, iFo);
+			int auxDmg = GachaManager.instance.GetTowerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, itemInfo);
 			selectedTowerDamageImprove.text = "+" + (auxDmg - baseDamage).ToString();
-			if (iFo.previewElementType.Equals (ELEMENT_TYPE.TOWER_POISON1) || iFo.previewElementType.Equals (ELEMENT_TYPE.STRATEGIC_MUSHROOM)) {
+			if (itemInfo.previewElementType.Equals (ELEMENT_TYPE.TOWER_POISON1) || itemInfo.previewElementType.Equals (ELEMENT_TYPE.STRATEGIC_MUSHROOM)) {
 				selectedTowerDamageTimeImprove.text = "+" + (auxDmg - baseDamage).ToString ();
 			}
-			int auxResult = UserManager.instance.GetGold() - cost;
-			if(auxResult >= 0){
+			int goldLeft = UserManager.instance.GetGold() - cost;
+			if(goldLeft >= 0){
 				selectedTowerUpgradeButton.image.sprite = canUpgradeSprite;
 				selectedTowerCost.color = Color.white;
 				selectedTowerUpgradeButton.onClick.AddListener (
@@ -876,10 +876,10 @@ public class InventoryPanel : MonoBehaviour {
 				selectedTowerCost.color = Color.red;
 				selectedTowerUpgradeButton.onClick.AddListener (
 					delegate{
-						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -auxResult);
+						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -goldLeft);
 						GUIManagerMenu.instance.buyMorePanelScript.AddAction(
 							delegate{
-								int gemsAmount = UserManager.instance.GetGemsPerGold(-auxResult);
+								int gemsAmount = UserManager.instance.GetGemsPerGold(-goldLeft);
 								Utils.Log("gemsAmount:" + gemsAmount);
 								if(gemsAmount <= UserManager.instance.GetGems()){
 									AdsManager.showInterAd2();
@@ -918,7 +918,7 @@ public class InventoryPanel : MonoBehaviour {
 	/// Same flow as the arrow panel. The bow value is a percentage bonus, so its labels end in "%".
 	/// </summary>
 	private void OpenSelectedBow(StoreElement element, bool isDefault = false, bool isUpgrade = false){
-		ItemInfo iFo = element.element.GetComponent<ItemInfo>();
+		ItemInfo itemInfo = element.element.GetComponent<ItemInfo>();
 		GachaItem auxGachaItem = element.element.GetComponent<GachaItem>();
 		Bow auxBow = element.element.GetComponent<Bow>();
 		SoundManager.instance.PlayClip(selectItemSound);
@@ -927,12 +927,12 @@ public class InventoryPanel : MonoBehaviour {
 			selectedBowPanel.transform.DOMove (normalPos.position, 0.3f).SetEase (Ease.OutBack);
 		}
 		selectedBowPanel.SetActive(true);
-		selectedBowName.localizedKey = iFo.objectName;
+		selectedBowName.localizedKey = itemInfo.objectName;
 		selectedBowName.UpdateText();
 		selectedBowDamage.text = "+" + auxBow.damageImprove.ToString () + "%";
-		selectedBowPassive.localizedKey = iFo.objectPassive;
+		selectedBowPassive.localizedKey = itemInfo.objectPassive;
 		selectedBowPassive.UpdateText();
-		selectedBowIcon.sprite = iFo.gameIcon;
+		selectedBowIcon.sprite = itemInfo.gameIcon;
 		int cost = 0;
 		if(!isDefault){
 			selectedBowLevel.text = auxGachaItem.level.ToString();
@@ -954,7 +954,7 @@ public class InventoryPanel : MonoBehaviour {
 			selectedBowUpgradeButton.gameObject.SetActive(false);
 			selectedBowProgress.SetActive (false);
 			selectedBowDamageImprove.text = string.Empty;
-			selectedBowPassive.localizedKey = iFo.objectPassive;
+			selectedBowPassive.localizedKey = itemInfo.objectPassive;
 			selectedBowPassive.UpdateText();
 		}else if(auxGachaItem.amountInfo.amount < auxGachaItem.amountInfo.amountNeeded){
 			selectedBowUpgradeButton.image.sprite = cannotUpgradeSprite;
@@ -964,8 +964,8 @@ public class InventoryPanel : MonoBehaviour {
 			// The gain is the next level's percentage minus the current one. For example, 15
 			// against 10 shows "+5%".
 			selectedBowDamageImprove.text = "+" + (GachaManager.instance.GetBowUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1) - auxBow.damageImprove).ToString() + "%";
-			int auxResult = UserManager.instance.GetGold() - cost;
-			if(auxResult >= 0){
+			int goldLeft = UserManager.instance.GetGold() - cost;
+			if(goldLeft >= 0){
 				selectedBowUpgradeButton.image.sprite = canUpgradeSprite;
 				selectedBowCost.color = Color.white;
 				selectedBowUpgradeButton.onClick.AddListener (
@@ -983,10 +983,10 @@ public class InventoryPanel : MonoBehaviour {
 				selectedBowCost.color = Color.red;
 				selectedBowUpgradeButton.onClick.AddListener (
 					delegate{
-						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -auxResult);
+						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -goldLeft);
 						GUIManagerMenu.instance.buyMorePanelScript.AddAction(
 							delegate{
-								int gemsAmount = UserManager.instance.GetGemsPerGold(-auxResult);
+								int gemsAmount = UserManager.instance.GetGemsPerGold(-goldLeft);
 								if(gemsAmount <= UserManager.instance.GetGems()){
 									AdsManager.showInterAd2();
 									GUIManagerMenu.instance.CloseBuyMore();
@@ -1025,7 +1025,7 @@ public class InventoryPanel : MonoBehaviour {
 	/// a "%" value.
 	/// </summary>
 	private void OpenSelectedBracer(StoreElement element, bool isDefault = false, bool isUpgrade = false){
-		ItemInfo iFo = element.element.GetComponent<ItemInfo>();
+		ItemInfo itemInfo = element.element.GetComponent<ItemInfo>();
 		GachaItem auxGachaItem = element.element.GetComponent<GachaItem>();
 		Bracer auxBracer = element.element.GetComponent<Bracer>();
 		SoundManager.instance.PlayClip(selectItemSound);
@@ -1034,7 +1034,7 @@ public class InventoryPanel : MonoBehaviour {
 			selectedBracerPanel.transform.DOMove (normalPos.position, 0.3f).SetEase (Ease.OutBack);
 		}
 		selectedBracerPanel.SetActive(true);
-		selectedBracerName.localizedKey = iFo.objectName;
+		selectedBracerName.localizedKey = itemInfo.objectName;
 		selectedBracerName.UpdateText();
 		// If a bracer is neither kind, the label and value keep what the last bracer shown left
 		// there.
@@ -1046,9 +1046,9 @@ public class InventoryPanel : MonoBehaviour {
 			selectedBracerPower.text = auxBracer.power.ToString() + "%";
 		}
 		selectedBracerPowerLabel.UpdateText();
-		selectedBracerAbility.localizedKey = iFo.objectAbility;
+		selectedBracerAbility.localizedKey = itemInfo.objectAbility;
 		selectedBracerAbility.UpdateText();
-		selectedBracerIcon.sprite = iFo.gameIcon;
+		selectedBracerIcon.sprite = itemInfo.gameIcon;
 		int cost = 0;
 		if(!isDefault){
 			selectedBracerLevel.text = auxGachaItem.level.ToString();
@@ -1070,7 +1070,7 @@ public class InventoryPanel : MonoBehaviour {
 			selectedBracerUpgradeButton.gameObject.SetActive(false);
 			selectedBracerProgress.SetActive (false);
 			selectedBracerPowerImprove.text = string.Empty;
-			selectedBracerAbility.localizedKey = iFo.objectAbility;
+			selectedBracerAbility.localizedKey = itemInfo.objectAbility;
 			selectedBracerAbility.UpdateText();
 		}else if(auxGachaItem.amountInfo.amount < auxGachaItem.amountInfo.amountNeeded){
 			selectedBracerUpgradeButton.image.sprite = cannotUpgradeSprite;
@@ -1079,9 +1079,9 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			// The gain is the next level's power minus the current power, shown without "%" for
 			// either kind.
-			selectedBracerPowerImprove.text = "+" + (GachaManager.instance.GetBracerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, iFo) - auxBracer.power).ToString();
-			int auxResult = UserManager.instance.GetGold() - cost;
-			if(auxResult >= 0){
+			selectedBracerPowerImprove.text = "+" + (GachaManager.instance.GetBracerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, itemInfo) - auxBracer.power).ToString();
+			int goldLeft = UserManager.instance.GetGold() - cost;
+			if(goldLeft >= 0){
 				selectedBracerUpgradeButton.image.sprite = canUpgradeSprite;
 				selectedBracerCost.color = Color.white;
 				selectedBracerUpgradeButton.onClick.AddListener (
@@ -1099,10 +1099,10 @@ public class InventoryPanel : MonoBehaviour {
 				selectedBracerCost.color = Color.red;
 				selectedBracerUpgradeButton.onClick.AddListener (
 					delegate{
-						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -auxResult);
+						GUIManagerMenu.instance.buyMorePanelScript.OpenBuyMore("NOT_ENOUGH_GOLD_LABEL", "BUY_MORE_QUESTION_LABEL", -goldLeft);
 						GUIManagerMenu.instance.buyMorePanelScript.AddAction(
 							delegate{
-								int gemsAmount = UserManager.instance.GetGemsPerGold(-auxResult);
+								int gemsAmount = UserManager.instance.GetGemsPerGold(-goldLeft);
 								if(gemsAmount <= UserManager.instance.GetGems()){
 									AdsManager.showInterAd2();
 									GUIManagerMenu.instance.CloseBuyMore();
