@@ -692,7 +692,7 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			// The next level's values come from GachaManager; the "+" labels show their difference
 			// from the current values. For example, next damage 14 against current 10 shows "+4".
-			GachaManager.ArrowUpgradeInfo nextUpgrade = GachaManager.instance.GetArrowUpgrade ((GachaManager.LEVELS)auxGachaItem.level + 1, auxArrow.arrowType);
+			GachaManager.ArrowUpgradeInfo nextUpgrade = GachaManager.instance.GetArrowUpgrade (auxGachaItem.level + 1, auxArrow.arrowType);
 			selectedArrowDamageImprove.text = "+" + (nextUpgrade.damage - auxArrow.damage.damage).ToString();
 			selectedArrowAmountImprove.text = "+" + (nextUpgrade.amount - arrowAmount).ToString();
 			if (auxArrow.IsPoison) {
@@ -712,7 +712,7 @@ public class InventoryPanel : MonoBehaviour {
 						// The item is upgraded before GetItems and the reopen, so both read the
 						// new level and card count. The reopen passes isUpgrade so the panel does
 						// not slide in again.
-						auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+						auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 						UserManager.instance.ModifyGold(-cost);
 						GetItems(0);
 						OpenSelectedArrow(element, false, true);
@@ -743,7 +743,7 @@ public class InventoryPanel : MonoBehaviour {
 									GUIManagerMenu.instance.CloseBuyMore();
 									UserManager.instance.ModifyGems(-gemsAmount);
 									SoundManager.instance.PlayClip(upgradeItemSound);
-									auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+									auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 									// Gold is set to zero because all of it plus the gem-bought
 									// shortfall covers the cost exactly. Example: gold 80, cost
 									// 100, 20 gold bought with gems leaves 0.
@@ -852,7 +852,7 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			// The next level's value from GachaManager is compared with the current base value.
 			// For example, 30 against 25 shows "+5".
-			int auxDmg = GachaManager.instance.GetTowerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, itemInfo);
+			int auxDmg = GachaManager.instance.GetTowerUpgrade(auxGachaItem.level + 1, itemInfo);
 			selectedTowerDamageImprove.text = "+" + (auxDmg - baseDamage).ToString();
 			if (itemInfo.previewElementType.Equals (ELEMENT_TYPE.TOWER_POISON1) || itemInfo.previewElementType.Equals (ELEMENT_TYPE.STRATEGIC_MUSHROOM)) {
 				selectedTowerDamageTimeImprove.text = "+" + (auxDmg - baseDamage).ToString ();
@@ -865,7 +865,7 @@ public class InventoryPanel : MonoBehaviour {
 					delegate{
 						AdsManager.showInterAd2();
 						SoundManager.instance.PlayClip(upgradeItemSound);
-						auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+						auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 						UserManager.instance.ModifyGold(-cost);
 						GetItems(1);
 						OpenSelectedTower(element, true);
@@ -886,7 +886,7 @@ public class InventoryPanel : MonoBehaviour {
 									GUIManagerMenu.instance.CloseBuyMore();
 									UserManager.instance.ModifyGems(-gemsAmount);
 									SoundManager.instance.PlayClip(upgradeItemSound);
-									auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+									auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 									UserManager.instance.SetGold(0);
 									GetItems(1);
 									OpenSelectedTower(element, true);
@@ -963,7 +963,7 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			// The gain is the next level's percentage minus the current one. For example, 15
 			// against 10 shows "+5%".
-			selectedBowDamageImprove.text = "+" + (GachaManager.instance.GetBowUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1) - auxBow.damageImprove).ToString() + "%";
+			selectedBowDamageImprove.text = "+" + (GachaManager.instance.GetBowUpgrade(auxGachaItem.level + 1) - auxBow.damageImprove).ToString() + "%";
 			int goldLeft = UserManager.instance.GetGold() - cost;
 			if(goldLeft >= 0){
 				selectedBowUpgradeButton.image.sprite = canUpgradeSprite;
@@ -972,7 +972,7 @@ public class InventoryPanel : MonoBehaviour {
 					delegate{
 						AdsManager.showInterAd2();
 						SoundManager.instance.PlayClip(upgradeItemSound);
-						auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+						auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 						UserManager.instance.ModifyGold(-cost);
 						GetItems(2);
 						OpenSelectedBow(element, false, true);
@@ -992,7 +992,7 @@ public class InventoryPanel : MonoBehaviour {
 									GUIManagerMenu.instance.CloseBuyMore();
 									UserManager.instance.ModifyGems(-gemsAmount);
 									SoundManager.instance.PlayClip(upgradeItemSound);
-									auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+									auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 									UserManager.instance.SetGold(0);
 									GetItems(2);
 									OpenSelectedBow(element, false, true);
@@ -1079,7 +1079,7 @@ public class InventoryPanel : MonoBehaviour {
 		}else{
 			// The gain is the next level's power minus the current power, shown without "%" for
 			// either kind.
-			selectedBracerPowerImprove.text = "+" + (GachaManager.instance.GetBracerUpgrade((GachaManager.LEVELS) auxGachaItem.level + 1, itemInfo) - auxBracer.power).ToString();
+			selectedBracerPowerImprove.text = "+" + (GachaManager.instance.GetBracerUpgrade(auxGachaItem.level + 1, itemInfo) - auxBracer.power).ToString();
 			int goldLeft = UserManager.instance.GetGold() - cost;
 			if(goldLeft >= 0){
 				selectedBracerUpgradeButton.image.sprite = canUpgradeSprite;
@@ -1088,7 +1088,7 @@ public class InventoryPanel : MonoBehaviour {
 					delegate{
 						AdsManager.showInterAd2();
 						SoundManager.instance.PlayClip(upgradeItemSound);
-						auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+						auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 						UserManager.instance.ModifyGold(-cost);
 						GetItems(3);
 						OpenSelectedBracer(element, false, true);
@@ -1108,7 +1108,7 @@ public class InventoryPanel : MonoBehaviour {
 									GUIManagerMenu.instance.CloseBuyMore();
 									UserManager.instance.ModifyGems(-gemsAmount);
 									SoundManager.instance.PlayClip(upgradeItemSound);
-									auxGachaItem.UpgradeItem((GachaManager.LEVELS)auxGachaItem.level + 1);
+									auxGachaItem.UpgradeItem(auxGachaItem.level + 1);
 									// As with arrows, the gems pay the shortfall, so the gold left
 									// is zero.
 									UserManager.instance.SetGold(0);
