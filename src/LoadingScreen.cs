@@ -19,13 +19,13 @@ public class LoadingScreen : MonoBehaviour{
 	}
 
 	IEnumerator BeginLoading(){
-		WaitForSeconds frameWait = new WaitForSeconds (0.5f);
+		WaitForSeconds halfSecondWait = new WaitForSeconds (0.5f);
 
 		// When paused, WaitForSeconds would never finish, so unscaled time is counted instead.
 		if (Time.timeScale == 0)
 			yield return WaitForRealSeconds(0.5f);
 		else
-			yield return frameWait;
+			yield return halfSecondWait;
 
 		AsyncOperation async = SceneManager.LoadSceneAsync(sceneToLoad);
 		// Activation is held back so the tip stays visible; progress stops at 0.9 until activation
@@ -37,12 +37,12 @@ public class LoadingScreen : MonoBehaviour{
 		if (Time.timeScale == 0)
 			yield return WaitForRealSeconds(0.5f);
 		else
-			yield return frameWait;
+			yield return halfSecondWait;
 		async.allowSceneActivation = true;
 		if (Time.timeScale == 0)
 			yield return WaitForRealSeconds(0.5f);
 		else
-			yield return frameWait;
+			yield return halfSecondWait;
 		// Compared to the scene name as a string, so renaming the scene breaks this branch.
 		if (sceneToLoad.Equals("2_Level")) {
 			GUIManagerMenu.instance.DeactivateCamera();
@@ -57,17 +57,17 @@ public class LoadingScreen : MonoBehaviour{
 		gameObject.SetActive (false);
 	}
 
-	public Coroutine WaitForRealSeconds(float aTime)
+	public Coroutine WaitForRealSeconds(float seconds)
 	{
-		return StartCoroutine(_WaitForRealSeconds (aTime));
+		return StartCoroutine(_WaitForRealSeconds (seconds));
 	}
 
-	public IEnumerator _WaitForRealSeconds(float aTime)
+	public IEnumerator _WaitForRealSeconds(float seconds)
 	{
-		while (aTime > 0f)
+		while (seconds > 0f)
 		{
 			// Each frame counts at most 0.2 s, so one long hitch cannot end the wait early.
-			aTime -= Mathf.Clamp(Time.unscaledDeltaTime, 0f, 0.2f);
+			seconds -= Mathf.Clamp(Time.unscaledDeltaTime, 0f, 0.2f);
 			yield return null;
 		}
 	}

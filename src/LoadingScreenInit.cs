@@ -35,7 +35,7 @@ public class LoadingScreenInit : MonoBehaviour {
     {
         // One cached wait reused for all three pauses; it follows scaled time, so the paused
         // branches use the unscaled helper instead.
-        WaitForSeconds aux = new WaitForSeconds(0.5f);
+        WaitForSeconds halfSecondWait = new WaitForSeconds(0.5f);
         // With timeScale at zero a WaitForSeconds never ends, so the real-time wait keeps the
         // coroutine from stalling.
         if (Time.timeScale == 0)
@@ -44,7 +44,7 @@ public class LoadingScreenInit : MonoBehaviour {
         }
         else
         {
-            yield return aux;
+            yield return halfSecondWait;
         }
 
         // Before the tutorial is done, the first tutorial battle is what is loaded.
@@ -66,7 +66,7 @@ public class LoadingScreenInit : MonoBehaviour {
         }
         else
         {
-            yield return aux;
+            yield return halfSecondWait;
         }
         if (GameManager.instance.tutorialDone)
         {
@@ -131,7 +131,7 @@ public class LoadingScreenInit : MonoBehaviour {
         }
         else
         {
-            yield return aux;
+            yield return halfSecondWait;
         }
         // Music is stopped only when a level scene has set up LevelSettings; menu music is started
         // in every case.
@@ -148,16 +148,16 @@ public class LoadingScreenInit : MonoBehaviour {
     /// Counts down in unscaled time so it still runs while the game is paused; each frame counts at
     /// most 0.2 s, so a long hitch cannot skip the whole wait.
     /// </summary>
-    public IEnumerator _WaitForRealSeconds(float aTime)
+    public IEnumerator _WaitForRealSeconds(float seconds)
     {
-        while (aTime > 0)
+        while (seconds > 0)
         {
-            aTime -= Mathf.Clamp(Time.unscaledDeltaTime, 0, 0.2f);
+            seconds -= Mathf.Clamp(Time.unscaledDeltaTime, 0, 0.2f);
             yield return null;
         }
     }
-    public Coroutine  WaitForRealSeconds(float aTime)
+    public Coroutine  WaitForRealSeconds(float seconds)
     {
-        return StartCoroutine(_WaitForRealSeconds(aTime));
+        return StartCoroutine(_WaitForRealSeconds(seconds));
     }
 }
