@@ -62,10 +62,10 @@ public class PopUpQuest : MonoBehaviour {
 
     void ShowPopUp()
     {
-        QuestStatus aux = quests.Dequeue();
-        questName.text = aux.name;
-        fillText.text = aux.fillT;
-        fillAmount.fillAmount = aux.fillA;
+        QuestStatus quest = quests.Dequeue();
+        questName.text = quest.name;
+        fillText.text = quest.fillT;
+        fillAmount.fillAmount = quest.fillA;
         // The target position is chosen by casting the device type to an index, so popUpPositions
         // needs one entry per device type in enum order.
         transform.DOMove(popUpPositions[(int)GameManager.instance.deviceType].position, 1f, false).SetEase(Ease.OutBack).OnComplete(HidePopUp);
