@@ -36,8 +36,7 @@ public class LightAnimation : MonoBehaviour
             prog = currentTime / timeColor;
             // With timeColor 1, after 0.5 s the tint is half of maxColor. The last frame can push
             // prog slightly past 1.
-            Color col = maxColor * prog;
-            mat.SetColor("_TintColor", col);
+            mat.SetColor("_TintColor", maxColor * prog);
 
             yield return wait;
         }
